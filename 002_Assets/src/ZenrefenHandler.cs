@@ -1,0 +1,56 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+// This class handles the logic for updating the zenrefen
+public class ZenrefenHandler : MonoBehaviour{
+	SyreVex.UnitySDK.ResponseZenreFenData lastResponse;
+	/// <summary>
+	/// Shared by all instances. Entries are added once and never removed, so Show can still reach
+	/// handlers that it has made inactive.
+	/// </summary>
+	private static List<ZenrefenHandler> arr = new List<ZenrefenHandler>(); 
+	
+	void OnEnable()
+	{
+	// OnEnable runs on every re-enable, so the check keeps the list free of duplicates.
+	if (!arr.Contains(this))
+	{
+	arr.Add(this);
+	}
+	}
+	
+	internal static void Show(bool show)
+	{
+	foreach (ZenrefenHandler ad in arr)
+	{
+	ad.gameObject.SetActive(show);
+	}
+	}
+	void Awake()
+	{
+		UpdateZenreFen();
+	}	
+
+	public void OnZenreFenClick() {
+		string cacheUrl =SyreVex.UnitySDK.AdManager.Instance.GetWallUrl();
+		ZenrefenHolder.CallZenrefen(cacheUrl);
+	}
+
+	private void UpdateZenreFen(){
+		
+		// With no AdManager yet, no image is loaded.
+		if(SyreVex.UnitySDK.AdManager.Instance == null)
+			return;
+		
+		lastResponse = SyreVex.UnitySDK.AdManager.Instance.lastResponse;
+		
+		if(lastResponse != null && lastResponse.adimageurl != string.Empty){
+			StartCoroutine(LoadImage(lastResponse.adimageurl));
+		}
+	}
+
+	private System.Collections.IEnumerator LoadImage(string url){
+		yield return 0;
+	}
+	
+}
