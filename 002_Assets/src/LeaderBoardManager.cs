@@ -295,7 +295,7 @@ public class LeaderBoardManager : MonoBehaviour
 		{
 			p.SaveAsync().ContinueWith(t =>
 			{
-				RankingWindowNew.loginProcess = false;
+				RankingWindow.loginProcess = false;
 				Debug.Log("current user updated with fb info");
 
 				whenUpdatedWithFB();
@@ -311,7 +311,7 @@ public class LeaderBoardManager : MonoBehaviour
 		}
 		else
 		{
-			RankingWindowNew.loginProcess = false;
+			RankingWindow.loginProcess = false;
 		}
 	}
 	#endregion

@@ -398,7 +398,7 @@ public class PlayDirector : MonoBehaviour
     {
       int _rand;
 
-      // The enemy pool widens as level or distance grows. In PRIV, red boots or boots in use leave
+      // The enemy pool widens as level or distance grows. In FOREST, red boots or boots in use leave
       // spikes only.
       var twoLevelsAppeared = (Achivments.main.currentLevel > 0.0f || Logic.main._distance > 300.0f);
       var fiveLevelsAppeared = (Achivments.main.currentLevel > 1.0f || Logic.main._distance > 800.0f);
@@ -406,7 +406,7 @@ public class PlayDirector : MonoBehaviour
 
       var listOfEnemies = new System.Collections.Generic.List<int>();
 
-      if (LocationsController.instance.currentLocation == LocationsController.LocationType.PRIV)
+      if (LocationsController.instance.currentLocation == LocationsController.LocationType.FOREST)
       {
         listOfEnemies.Add(1); // spike
 

@@ -1,0 +1,8 @@
+/// <summary>
+/// The ranking window's tabs.
+/// </summary>
+public enum TabState {
+	FRIENDS,
+	GLOBAL,
+	LOCAL
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Collections;
+using System.Runtime.CompilerServices;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One player's phone for a test: its own saved data, the app launched through the example's start,
+/// and the example's commands.
+/// </summary>
+public sealed class Play : IDisposable
+{
+	public readonly string Folder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	readonly Dictionary<string, string> oldEnvironment = new Dictionary<string, string>();
+
+	public Play(params string[] environment)
+	{
+		Directory.CreateDirectory(Folder);
+		Set("UNITY_PREFS", Path.Combine(Folder, "prefs.json"));
+		Set("PARSE_STORE", Path.Combine(Folder, "parse.json"));
+		Set("UNITY_WWW_REDIRECT", "http://=http://127.0.0.1:9/,https://=http://127.0.0.1:9/");
+		foreach (string pair in environment)
+			Set(pair.Substring(0, pair.IndexOf('=')), pair.Substring(pair.IndexOf('=') + 1));
+	}
+
+	public void Set(string name, string value)
+	{
+		if (!oldEnvironment.ContainsKey(name))
+			oldEnvironment[name] = Environment.GetEnvironmentVariable(name);
+		Environment.SetEnvironmentVariable(name, value);
+	}
+
+	/// <summary>The app is (re)launched: a fresh process as far as the game can tell.</summary>
+	public Play Launch()
+	{
+		Host.Shutdown();
+		ResetStatics(typeof(Game).Assembly);
+		ResetStatics(typeof(FB).Assembly);
+		Host.Reset();
+		Parse.ParseStore.Reset();
+		Program.Start();
+		return this;
+	}
+
+	static Dictionary<FieldInfo, object> initialStatics;
+
+	/// <summary>
+	/// The game's static fields back at their values of a fresh process (collections emptied again).
+	/// </summary>
+	static void ResetStatics(Assembly assembly)
+	{
+		if (initialStatics == null)
+			initialStatics = new Dictionary<FieldInfo, object>();
+		foreach (Type type in assembly.GetTypes())
+		{
+			if (type.IsGenericTypeDefinition)
+				continue;
+			RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (field.IsLiteral)
+					continue;
+				if (!initialStatics.ContainsKey(field))
+					initialStatics[field] = field.GetValue(null);
+				object value = initialStatics[field];
+				if (value is IList list && !(value is Array))
+				{
+					if (field.IsInitOnly)
+						((IList)field.GetValue(null)).Clear();
+					else
+						field.SetValue(null, Activator.CreateInstance(value.GetType()));
+				}
+				else if (!field.IsInitOnly)
+					field.SetValue(null, value);
+			}
+		}
+	}
+
+	/// <summary>Runs the example's commands, one a line, and returns what they print.</summary>
+	public string Do(string commands)
+	{
+		List<string> output = new List<string>();
+		foreach (string line in commands.Split('\n'))
+		{
+			string answer = Program.Command(line);
+			if (!string.IsNullOrEmpty(answer))
+				output.Add(answer);
+		}
+		return string.Join("\n", output);
+	}
+
+	public static GameObject Find(string name)
+	{
+		return Host.Find(name);
+	}
+
+	public static T Get<T>(string name) where T : Component
+	{
+		return Host.Find(name).GetComponent<T>();
+	}
+
+	public static bool Shown(string name)
+	{
+		return Host.Find(name).activeInHierarchy;
+	}
+
+	public static bool Until(Func<bool> condition, float seconds = 60)
+	{
+		return Host.RunUntil(condition, seconds);
+	}
+
+	public void Dispose()
+	{
+		Host.Reset();
+		foreach (var pair in oldEnvironment)
+			Environment.SetEnvironmentVariable(pair.Key, pair.Value);
+		try { Directory.Delete(Folder, true); } catch (IOException) { }
+	}
+}
