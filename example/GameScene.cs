@@ -486,7 +486,8 @@ public static class GameScene
 			List<GameObject> objects = new List<GameObject> { Label(locationNames[i], locations.gameObject, locationNames[i], i == 0).gameObject };
 			if (i == 1 || i == 3)
 			{
-				GameObject fader = Make(locationNames[i] + "SoundFader", locations.gameObject, false, 2000);
+				// The music fades towards a spot of the ground, which scrolls with it.
+				GameObject fader = Make(locationNames[i] + "SoundFader", ground.fields[2], false);
 				Add<GameplaySoundVolumeController>(fader);
 				objects.Add(fader);
 			}

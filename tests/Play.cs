@@ -1,5 +1,8 @@
 using System;
 using System.Collections;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using System.IO;
@@ -94,6 +97,36 @@ public sealed class Play : IDisposable
 		return string.Join("\n", output);
 	}
 
+	/// <summary>A player who has done the tutorial and had the first launch's refill.</summary>
+	public static Play Veteran(params string[] environment)
+	{
+		Play play = new Play(environment);
+		PlayerPrefs.SetInt("Tutorial_Completed", 1);
+		PlayerPrefs.SetInt("lives_gave", 1);
+		return play;
+	}
+
+	/// <summary>A veteran's run from the menu: the boosts window drops in and is closed.</summary>
+	public void StartRun()
+	{
+		Do("wait 1\nsend Game playGame\nwait 1\nhide BoostsWindow\nsend Game DropCameraAfterBoosts\nwait 0.5");
+	}
+
+	public static GameObject Runner
+	{
+		get { return Game.instance.character; }
+	}
+
+	/// <summary>An item of the scene's prefab, named as PlayDirector names it, where the runner is.</summary>
+	public static GameObject Touch(GameObject prefab, string name)
+	{
+		GameObject item = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		item.name = name;
+		item.transform.position = Runner.transform.position;
+		Host.Step();
+		return item;
+	}
+
 	public static GameObject Find(string name)
 	{
 		return Host.Find(name);
@@ -114,8 +147,35 @@ public sealed class Play : IDisposable
 		return Host.RunUntil(condition, seconds);
 	}
 
+	Process server;
+
+	/// <summary>
+	/// Starts stubs/WebServer on a free port of this machine, serving the files of this test's folder
+	/// "www" (and the time), and points the game's URL prefixes at it.
+	/// </summary>
+	public string Serve(params string[] prefixes)
+	{
+		string www = Path.Combine(Folder, "www");
+		Directory.CreateDirectory(www);
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		string dll = Path.Combine(AppContext.BaseDirectory, "../../../../stubs/WebServer/bin/Debug/net10.0/WebServer.dll");
+		server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" " + port + " \"" + www + "\"") { RedirectStandardOutput = true });
+		server.StandardOutput.ReadLine();
+		string local = "http://127.0.0.1:" + port;
+		List<string> redirect = new List<string>();
+		foreach (string prefix in prefixes)
+			redirect.Add(prefix + "=" + local);
+		Set("UNITY_WWW_REDIRECT", string.Join(",", redirect) + "," + Environment.GetEnvironmentVariable("UNITY_WWW_REDIRECT"));
+		return www;
+	}
+
 	public void Dispose()
 	{
+		if (server != null)
+			server.Kill();
 		Host.Reset();
 		foreach (var pair in oldEnvironment)
 			Environment.SetEnvironmentVariable(pair.Key, pair.Value);

@@ -69,7 +69,7 @@ public class DailyRewards : MonoBehaviour
 		if(firstDay == -1)
 			SPlayerPrefs.SetInt("first_day", currentDate.Day);
 		
-		if(firstDay == SPlayerPrefs.GetInt("first_day", -1))
+		if(firstDay == currentDate.Day)
 		{
 			DisableDailyRewards();
 			yield break;

@@ -111,7 +111,8 @@ public class ObstaclesController : MonoBehaviour
 
     void Update () 
     {
-
+        ChangeObstaclesCountOnDistance();
+        CoinsCountController();
 	}
 
     public void InitStartObstacles()

@@ -195,6 +195,7 @@ public class ShopManager : MonoBehaviour {
 
     public void RateApp()
     {
+        AppMarket.Open(Application.bundleIdentifier, AppMarket.MarketType.GooglePlay);
     }
 
     /// <summary>
@@ -534,8 +535,7 @@ public class ShopManager : MonoBehaviour {
         else if (index == 601)
         {
             Analitics.infinario.Track("buy_button_clicked", new Dictionary<string, string>() { { "skin", "space_coins" } });
-            // The coin check here and the amount subtracted below are different numbers.
-            if (300 <= Logic.main._money)
+            if (500 <= Logic.main._money)
             {
                 SoundManager.main.PlayFlip(2);
                 SetSkinAvailable(6);

@@ -114,7 +114,13 @@ namespace UnityEngine
             QuitRequested = false;
         }
 
-        public static void Shutdown() => PlayerPrefs.Save();
+        // The app quits: every scene object is destroyed (OnDisable, OnDestroy), then PlayerPrefs are saved.
+        public static void Shutdown()
+        {
+            foreach (GameObject go in Engine.objects.ToArray())
+                if (go.tr.parentTr is null && !go.isPrefab) Engine.DestroyNow(go);
+            PlayerPrefs.Save();
+        }
     }
 
     // Kept in the JSON file named by UNITY_PREFS (default PlayerPrefs.json), read at first use.
