@@ -151,7 +151,7 @@ public sealed class Play : IDisposable
 
 	/// <summary>
 	/// Starts stubs/WebServer on a free port of this machine, serving the files of this test's folder
-	/// "www" (and the time), and points the game's URL prefixes at it.
+	/// "www" (and the time), and points the game's URL prefixes at it ("prefix", or "prefix=/path").
 	/// </summary>
 	public string Serve(params string[] prefixes)
 	{
@@ -167,7 +167,7 @@ public sealed class Play : IDisposable
 		string local = "http://127.0.0.1:" + port;
 		List<string> redirect = new List<string>();
 		foreach (string prefix in prefixes)
-			redirect.Add(prefix + "=" + local);
+			redirect.Add(prefix.Contains("=") ? prefix.Replace("=", "=" + local) : prefix + "=" + local);
 		Set("UNITY_WWW_REDIRECT", string.Join(",", redirect) + "," + Environment.GetEnvironmentVariable("UNITY_WWW_REDIRECT"));
 		return www;
 	}
