@@ -38,12 +38,19 @@ public sealed class Play : IDisposable
 	/// <summary>The app is (re)launched: a fresh process as far as the game can tell.</summary>
 	public Play Launch()
 	{
+		Fresh();
+		Program.Start();
+		return this;
+	}
+
+	/// <summary>A fresh process with no level loaded: the test registers and loads its own.</summary>
+	public Play Fresh()
+	{
 		Host.Shutdown();
 		ResetStatics(typeof(Game).Assembly);
 		ResetStatics(typeof(FB).Assembly);
 		Host.Reset();
 		Parse.ParseStore.Reset();
-		Program.Start();
 		return this;
 	}
 
@@ -68,10 +75,10 @@ public sealed class Play : IDisposable
 				if (!initialStatics.ContainsKey(field))
 					initialStatics[field] = field.GetValue(null);
 				object value = initialStatics[field];
-				if (value is IList list && !(value is Array))
+				if (value is IEnumerable && !(value is Array) && !(value is string))
 				{
 					if (field.IsInitOnly)
-						((IList)field.GetValue(null)).Clear();
+						value.GetType().GetMethod("Clear", Type.EmptyTypes).Invoke(value, null);
 					else
 						field.SetValue(null, Activator.CreateInstance(value.GetType()));
 				}

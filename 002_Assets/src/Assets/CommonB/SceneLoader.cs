@@ -171,11 +171,12 @@ namespace Assets.CommonB
             // Stops by itself once the download is done.
             StartCoroutine(ShowDownloadProgress(downloadAsset));
             yield return downloadAsset;
+            AssetBundle assetBundle = downloadAsset.assetBundle;
             if (mayBeUnload)
             {
                 // Only stored when mayBeUnload is set, so the main bundle opened on first launch
                 // is never unloaded by OnEnable.
-                lastLoadedAssetBundle = downloadAsset.assetBundle;
+                lastLoadedAssetBundle = assetBundle;
             }
             error = downloadAsset.error;
 		}
