@@ -14,7 +14,7 @@ namespace Assets.CommonB {
 			if (uniques.TryGetValue(uniqueName, out go) && go) {
 				Destroy(gameObject);
 			} else {
-				uniques.Add(uniqueName, (GameObject) gameObject);
+				uniques[uniqueName] = (GameObject) gameObject;
 				DontDestroyOnLoad (gameObject);
 			}
 		}
