@@ -556,7 +556,9 @@ public static class GameScene
 		splash.light = lightPart;
 		splash.moreGames = moreGames;
 
-		ZenrefenHandler adIcon = Add<ZenrefenHandler>(Make("AdIcon", menu));
+		// The ad icon of the pause window: it wakes when the window first shows, after the first
+		// campaign has come, and loads the campaign's picture then.
+		ZenrefenHandler adIcon = Add<ZenrefenHandler>(Make("AdIcon", moreGamesPause));
 		Add<SpriteRenderer>(adIcon.gameObject);
 
 		FillPlaceholders();

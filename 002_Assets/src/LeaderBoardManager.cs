@@ -72,6 +72,7 @@ public class LeaderBoardManager : MonoBehaviour
 			var job = queue.Dequeue();
 			job();
 		}
+		ProcessGetResults();
 		if (downloadPic)
 		{
 			timePicProgress.text = "0";
@@ -1112,7 +1113,7 @@ public class LeaderBoardManager : MonoBehaviour
 		});
 	}
 
-	public void GetGlobalUserRanks(int start, int end, System.Action<List<UserRank>, ResponseCode> getItemsCallback)
+	public void GetGlobalUserRanks(int start, int end, System.Action<List<UserRank>, ResponseCode> getItemsCallback, string country = null)
 	{
 		InternalGetGlobalUserRanks(start, end, (list, code) =>
 			{
@@ -1121,7 +1122,7 @@ public class LeaderBoardManager : MonoBehaviour
 					UpdateRanksCacheWithLocalMe(ref list);
 				}
 				AddToGetResults(list.ToList(), LeaderBoardManager.ResponseCode.Success, getItemsCallback);
-			});
+			}, country);
 	}
 
 	private void UpdateRanksCacheWithLocalMe(ref List<UserRank> ranks)
@@ -1164,10 +1165,12 @@ public class LeaderBoardManager : MonoBehaviour
 		}
 	}
 
-	private void InternalGetGlobalUserRanks(int start, int end, System.Action<List<UserRank>, ResponseCode> getItemsCallback)
+	private void InternalGetGlobalUserRanks(int start, int end, System.Action<List<UserRank>, ResponseCode> getItemsCallback, string country)
 	{
 		var response = new List<UserRank>();
 		ParseQuery<ParseUser> query = ParseUser.Query.OrderByDescending("score");
+		if (country != null)
+			query = query.WhereEqualTo("country", country);
 
 		query.Skip(start).Limit(end - start)
 			.FindAsync()

@@ -28,6 +28,7 @@ public class RankingWindow : MonoBehaviour {
 	private bool creatingScrollList = false;
 	private bool gettingFriends = false;
 	public static bool loginProcess;
+	private volatile bool updatedWithFB;
 	private static int rankingType;
 	LeaderBoardManager leaderBoardManager;
 
@@ -37,6 +38,9 @@ public class RankingWindow : MonoBehaviour {
 		rankingType = 0;
 
 		loginProcess = false;
+		// The leaderboard calls this, on any thread, once the server user has changed with a
+		// Facebook login or logout. The list of the open tab is built again in Update.
+		leaderBoardManager.whenUpdatedWithFB = () => updatedWithFB = true;
 	}
 
 	void Update () {
@@ -60,6 +64,12 @@ public class RankingWindow : MonoBehaviour {
 
 		if (Input.GetKeyDown (KeyCode.A))
 			StartCoroutine (CreateScrollList ());
+
+		if (updatedWithFB && !creatingScrollList && !gettingFriends && !loginProcess) {
+			updatedWithFB = false;
+			creatingScrollList = true;
+			StartCoroutine (CreateScrollList ());
+		}
 	}
 
 	void OnEnable() {
@@ -210,6 +220,17 @@ public class RankingWindow : MonoBehaviour {
 			localScrollListContent.GetComponent<RectTransform> ().localPosition = new Vector3 (0, userPlace * userHeight, 0);
 			topUserPlace = userPlace + 1;
 			bottomUserPlace = userPlace;
+
+			leaderBoardManager.GetGlobalUserRanks (Mathf.Max(userPlace - 100, 0), Mathf.Min(userPlace + 100, usersCount), new Action<List<UserRank>, LeaderBoardManager.ResponseCode>
+				((items, responseCode) => {
+				if (creatingScrollList) {
+					topLocalCache = Mathf.Max(userPlace - 100, 0);
+					bottomLocalCache = Mathf.Min(userPlace + 100, usersCount);
+					localsCache = items;
+					UpdateUISizes ();
+					creatingScrollList = false;
+				}
+			}), SaveManager.Instance.Country);
 		}
 	}
 
@@ -268,6 +289,13 @@ public class RankingWindow : MonoBehaviour {
 		} else if (rankingType == 2) {
 			if ((topLocalCache != 0 && centralUserPlace - topLocalCache < 50) || (bottomLocalCache != usersCount && bottomLocalCache - centralUserPlace < 50)) {
 				creatingScrollList = true;
+				leaderBoardManager.GetGlobalUserRanks (Mathf.Max(centralUserPlace - 100, 0), Mathf.Min(centralUserPlace + 100, usersCount), new Action<List<UserRank>, LeaderBoardManager.ResponseCode>
+					((items, responseCode) => {
+						topLocalCache = Mathf.Max(centralUserPlace - 100, 0);
+						bottomLocalCache = Mathf.Min(centralUserPlace + 100, usersCount);
+						localsCache = items;
+						creatingScrollList = false;
+				}), SaveManager.Instance.Country);
 			}
 		}
 	}

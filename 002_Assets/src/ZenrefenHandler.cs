@@ -50,7 +50,10 @@ public class ZenrefenHandler : MonoBehaviour{
 	}
 
 	private System.Collections.IEnumerator LoadImage(string url){
-		yield return 0;
+		WWW www = new WWW(url);
+		yield return www;
+		if(string.IsNullOrEmpty(www.error))
+			GetComponent<SpriteRenderer>().sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
 	}
 	
 }

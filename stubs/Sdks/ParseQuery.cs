@@ -83,12 +83,15 @@ namespace Parse
             });
         }
 
-        /// <summary>A query matching this one or any of the others, with this one's class, order, skip and limit.</summary>
+        /// <summary>
+        /// A query matching any of this one and the others, with this one's class, order, skip and limit. As in the
+        /// SDK, a query without conditions is left out of the "or" (it does not match everything).
+        /// </summary>
         internal ParseQuery<T> Combine(ParseQuery<T>[] others)
         {
             var all = new List<ParseQuery<T>> { this };
             all.AddRange(others);
-            return new ParseQuery<T>(className, f => all.Any(q => q.filter == null || q.filter(f)), orderKey, skip, limit);
+            return new ParseQuery<T>(className, f => all.Any(q => q.filter != null && q.filter(f)), orderKey, skip, limit);
         }
 
         internal List<T> Find()

@@ -411,6 +411,7 @@ namespace UnityEngine
 
         internal static Exception NotHere() => new Exception("AndroidJavaObject is not supported on this platform");
 
+        public void Call(string methodName, params object[] args) => throw NotHere();
         public ReturnType Call<ReturnType>(string methodName, params object[] args) => throw NotHere();
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => throw NotHere();
         public FieldType GetStatic<FieldType>(string fieldName) => throw NotHere();
@@ -420,4 +421,6 @@ namespace UnityEngine
     {
         public AndroidJavaClass(string className) { throw NotHere(); }
     }
+
+    public delegate void AndroidJavaRunnable();
 }

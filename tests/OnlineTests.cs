@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Parse;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The leaderboard, the ranking window and Facebook, over the Parse and FB stand-ins.</summary>
+public class OnlineTests
+{
+	public const string Refused = "http://=http://127.0.0.1:9/,https://=http://127.0.0.1:9/";
+
+	/// <summary>A player whose temp user "tmp1" is the current server user, with the given best distance.</summary>
+	public static Play Player(int best, IEnumerable<string> users, params string[] environment)
+	{
+		Play play = new Play(environment);
+		File.WriteAllText(Path.Combine(play.Folder, "prefs.json"), "{\"ints\":{\"best_distance\":" + best
+			+ ",\"Tutorial_Completed\":1},\"floats\":{},\"strings\":{\"temp_username\":\"tmp1\"}}");
+		File.WriteAllText(Path.Combine(play.Folder, "parse.json"), "{\"currentUser\":\"tmp1\",\"classes\":{\"_User\":["
+			+ string.Join(",", users) + "]}}");
+		play.Launch();
+		return play;
+	}
+
+	public static string User(string name, int score, string country = "xx", string more = "")
+	{
+		return "{\"objectId\":\"" + name + "\",\"username\":\"" + name + "\",\"password\":\"" + name + "\",\"score\":" + score
+			+ ",\"country\":\"" + country + "\",\"name\":\"" + name + "\"" + more + "}";
+	}
+
+	/// <summary>Frames paced in real time, as the Parse stand-in answers on other threads, until the condition holds.</summary>
+	public static bool Wait(Func<bool> condition, int milliseconds = 10000)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition() && clock.ElapsedMilliseconds < milliseconds)
+		{
+			Host.Step();
+			Thread.Sleep(1);
+		}
+		return condition();
+	}
+
+	/// <summary>The redirect that lets the network check (TestNetworckConnetion) reach a local server.</summary>
+	static string Network(LocalServer server)
+	{
+		server.Files["/ok"] = Encoding.ASCII.GetBytes("ok");
+		return "UNITY_WWW_REDIRECT=http://www.google.com=" + server.Url + "ok," + Refused;
+	}
+
+	static ParseUser Server(string key, object value)
+	{
+		return ParseUser.Query.WhereEqualTo(key, value).FindAsync().Result.FirstOrDefault();
+	}
+
+	/// <summary>A ranking row as shown: name, score, and "*" when highlighted as the player's.</summary>
+	static string Row(int place)
+	{
+		GameObject row = Host.Find("User" + place);
+		if (row == null)
+			return null;
+		Transform t = row.transform;
+		return t.FindChild("Name").GetComponent<Text>().text + " " + t.FindChild("Score").GetComponent<Text>().text
+			+ (t.FindChild("Highlight").gameObject.activeSelf ? " *" : "");
+	}
+
+	[Theory]
+	[InlineData(100, 500)]
+	[InlineData(900, 900)]
+	public void PlayingSendsTheBestDistanceToTheServerUserWhenHigher(int serverScore, int expected)
+	{
+		using (Play play = Player(500, new[] { User("tmp1", serverScore) }))
+		{
+			play.Do("wait 1\nsend Game playGame\nwait 1");
+			Wait(() => Convert.ToInt32(Server("username", "tmp1")["score"]) == expected);
+			Thread.Sleep(100);
+			Assert.Equal(expected, Convert.ToInt32(Server("username", "tmp1")["score"]));
+			Assert.Equal(500, PlayerPrefs.GetInt("storage_score"));
+		}
+	}
+
+	[Fact]
+	public void FriendsTabLoggedOutShowsOnlyMeWithItsTexts()
+	{
+		using (Play play = Player(500, new[] { User("tmp1", 500), User("ann", 900) }))
+		{
+			play.Do("wait 1\nsend Game OnRankingWindow\nwait 1");
+			Assert.Equal("Player 500 m *", Row(1));
+			Assert.Null(Row(2));
+			Assert.True(Play.Shown("RankingText1") && Play.Shown("RankingText3") && Play.Shown("LoginButton"));
+			Assert.False(Play.Shown("RankingText2") || Play.Shown("Loading"));
+		}
+	}
+
+	[Theory]
+	[InlineData("SetActiveGlobal", "GlobalList")]
+	[InlineData("SetActiveLocal", "LocalList")]
+	public void OnlineTabsShowTheRowsAroundMyPlaceAndLoadMoreWhileScrolling(string tab, string list)
+	{
+		using (LocalServer server = new LocalServer())
+		{
+			// 300 players here scoring 10 to 3000: 150 score more than my 1505, so my place is 151.
+			string here = SaveManager.Instance.Country;
+			IEnumerable<string> users = Enumerable.Range(1, 300).Select(k => User("u" + k, 10 * k, here)).Append(User("tmp1", 1505, here));
+			using (Play play = Player(1505, users, Network(server)))
+			{
+				play.Do("wait 1\nsend Game playGame\nsend Game OnRankingWindow\nwait 1\nsend RankingWindow " + tab);
+				Assert.True(Wait(() => Row(151) == "Me 1505 m *"));
+				Assert.Equal("u151 1510 m", Row(150));
+				Assert.True(Row(132) != null && Row(170) != null && Row(131) == null && Row(171) == null);
+				// Scrolling up to place 100 asks for the block above; place 12 is read from it.
+				Host.Find(list).transform.localPosition = new Vector3(0, 99 * 80, 0);
+				Host.Step();
+				Host.Find(list).transform.localPosition = new Vector3(0, 30 * 80, 0);
+				Assert.True(Wait(() => Row(12) == "u289 2890 m"));
+				Assert.Null(Row(170));
+			}
+		}
+	}
+
+	[Fact]
+	public void LocalTabShowsMyCountryAroundMyPlaceAndFreesTheOtherTabs()
+	{
+		using (LocalServer server = new LocalServer())
+		{
+			string here = SaveManager.Instance.Country;
+			string[] users = { User("tmp1", 100), User("abroad", 900), User("b", 700, here), User("c", 600, here),
+				User("d", 300, here), User("e", 200, here), User("f", 100, here) };
+			using (Play play = Player(500, users, Network(server)))
+			{
+				play.Do("wait 1\nsend Game playGame\nsend Game OnRankingWindow\nwait 1\nsend RankingWindow SetActiveLocal");
+				Assert.True(Wait(() => Row(3) == "Me 500 m *"));
+				Assert.Equal(new[] { "b 700 m", "c 600 m", "Me 500 m *", "d 300 m", "e 200 m", null },
+					Enumerable.Range(1, 6).Select(Row));
+				play.Do("send RankingWindow SetActiveGlobal");
+				Assert.True(Wait(() => Row(1) == "abroad 900 m"));
+			}
+		}
+	}
+
+	[Theory]
+	[InlineData("SetActiveGlobal")]
+	[InlineData("SetActiveLocal")]
+	public void OnlineTabsWithoutNetworkSayNoNetwork(string tab)
+	{
+		using (Play play = Player(500, new[] { User("tmp1", 500), User("ann", 900) }))
+		{
+			play.Do("wait 1\nsend Game OnRankingWindow\nwait 1\nsend RankingWindow " + tab + "\nwait 1");
+			Assert.True(Play.Shown("NoNetwork"));
+			Assert.Null(Row(1));
+			play.Do("send RankingWindow SetActiveFriends\nwait 1");
+			Assert.Equal("Player 500 m *", Row(1));
+		}
+	}
+
+	[Fact]
+	public void FacebookLoginShowsFriendsByScoreAndLinksTheServerUserUntilLogout()
+	{
+		string[] users = { User("tmp1", 100), User("ann", 900, "xx", ",\"facebookId\":1001"),
+			User("bob", 300, "xx", ",\"facebookId\":1002"), User("cid", 700, "xx", ",\"facebookId\":1003") };
+		using (LocalServer server = new LocalServer())
+		using (Play play = Player(500, users, Network(server), "FB_USER=2000:Zed", "FB_FRIENDS=1001,1002"))
+		{
+			play.Do("wait 1\nsend Game OnRankingWindow\nwait 1\nsend RankingWindow Login");
+			Assert.True(Wait(() => Row(2) == "Zed 500 m *"));
+			Assert.Equal(new[] { "ann 900 m", "bob 300 m", null }, new[] { 1, 3, 4 }.Select(Row));
+			ParseUser me = Server("facebookId", 2000L);
+			Assert.Equal(me.ObjectId, ParseUser.CurrentUser.ObjectId);
+			Assert.Equal(new object[] { "Zed", "http://graph.facebook.com/2000/picture", SaveManager.Instance.Country, 500L },
+				new[] { "name", "picture", "country", "score" }.Select(key => me[key]));
+			Assert.Equal(true, Server("username", "tmp1")["fbLogged"]);
+
+			play.Do("send RankingWindow Logout");
+			Assert.True(Wait(() => ParseUser.CurrentUser != null && ParseUser.CurrentUser.Username == "tmp1" && Row(1) == "Player 500 m *"));
+			Assert.True(Wait(() => Convert.ToInt32(Server("username", "tmp1")["score"]) == 500));
+			Assert.True(Play.Shown("LoginButton") && !Play.Shown("LogoutButton"));
+		}
+	}
+
+	[Fact]
+	public void CancelledLoginLeavesTheWindowLoggedOutAndFree()
+	{
+		using (Play play = Player(500, new[] { User("tmp1", 500) }))
+		{
+			play.Do("wait 1\nsend Game OnRankingWindow\nwait 1\nsend RankingWindow Login\nwait 1");
+			Assert.False(FB.IsLoggedIn || RankingWindow.loginProcess);
+			Assert.True(Play.Shown("LoginButton"));
+			Assert.Equal("Player 500 m *", Row(1));
+		}
+	}
+
+	[Fact]
+	public void ShopLogsInAndItsInvitesAddUpUntilThreeUnlockSkin2()
+	{
+		using (Play play = Player(500, new[] { User("tmp1", 100) }, "FB_USER=2000:Zed", "FB_FRIENDS=1001,1002"))
+		{
+			play.Do("wait 1\nshow ShopWindow\nsend ShopManager BuySkin 2");
+			Assert.True(FB.IsLoggedIn);
+			Assert.True(Wait(() => Server("facebookId", 2000L) != null && Server("facebookId", 2000L).ContainsKey("name")));
+			play.Do("send ShopManager BuySkin 2\nwait 1");
+			Assert.Equal("2 / 3", Play.Get<Text>("InvitedFriends").text);
+			Assert.Equal(0, ShopManager.main.choosenSkin);
+			play.Do("send ShopManager BuySkin 2\nwait 1");
+			Assert.Equal(4, PlayerPrefs.GetInt("invited_friends_count"));
+			Assert.Equal(2, ShopManager.main.choosenSkin);
+			Assert.Contains("ACHIEVEMENT_ID_PLACEHOLDER", GooglePlayManager.instance.unlocked);
+		}
+	}
+}
+
+/// <summary>A web server on this machine for a test: answers the paths it is given, 404 otherwise, and notes each request.</summary>
+public sealed class LocalServer : IDisposable
+{
+	readonly HttpListener listener = new HttpListener();
+	public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+	public readonly List<string> Requests = new List<string>();
+	public readonly string Url;
+
+	public LocalServer()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		listener.Prefixes.Add(Url);
+		listener.Start();
+		new Thread(Serve) { IsBackground = true }.Start();
+	}
+
+	void Serve()
+	{
+		try
+		{
+			while (true)
+			{
+				HttpListenerContext context = listener.GetContext();
+				string path = context.Request.Url.AbsolutePath;
+				lock (Requests)
+					Requests.Add(path);
+				byte[] body;
+				context.Response.StatusCode = Files.TryGetValue(path, out body) ? 200 : 404;
+				if (body != null)
+					context.Response.OutputStream.Write(body, 0, body.Length);
+				context.Response.Close();
+			}
+		}
+		catch (Exception)
+		{
+		}
+	}
+
+	public int Count(string path)
+	{
+		lock (Requests)
+			return Requests.Count(p => p == path);
+	}
+
+	public void Dispose()
+	{
+		listener.Close();
+	}
+}
