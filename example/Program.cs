@@ -4,6 +4,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 
 public static class Program
@@ -45,7 +46,14 @@ public static class Program
 		switch (words[0])
 		{
 		case "wait":
-			Host.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+			// Frame by frame, with a breath between frames as on the phone, so that the SDKs'
+			// answers from their background threads come in between.
+			float until = Time.time + float.Parse(words[1], CultureInfo.InvariantCulture);
+			while (Time.time < until - 0.001f)
+			{
+				Host.Step();
+				Thread.Sleep(1);
+			}
 			return string.Empty;
 		case "send":
 			Send(Target(words[1]), words[2], words.Length > 3 ? words[3] : null);

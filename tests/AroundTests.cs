@@ -46,9 +46,8 @@ public class AroundTests
 	/// <summary>A later launch of a veteran on the given day, the last reward claimed as given.</summary>
 	static void Rewards(Play play, DateTime today, DateTime last, int stage)
 	{
-		string www = play.Serve("http://nist.time.gov/actualtime.cgi=/time.xml");
 		long micros = (today - new DateTime(1970, 1, 1)).Ticks / 10;
-		File.WriteAllText(Path.Combine(www, "time.xml"), "<timestamp time=\"" + micros + "\" delay=\"0\"/>");
+		play.Serve("http://nist.time.gov/actualtime.cgi=/time.xml").Files["/time.xml"] = System.Text.Encoding.ASCII.GetBytes("<timestamp time=\"" + micros + "\" delay=\"0\"/>");
 		PlayerPrefs.SetInt("first_day", -2);
 		PlayerPrefs.SetInt("last_reward_day_test", last.Day);
 		PlayerPrefs.SetInt("last_reward_month_test", last.Month);

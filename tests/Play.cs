@@ -1,12 +1,14 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Reflection;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -154,38 +156,95 @@ public sealed class Play : IDisposable
 		return Host.RunUntil(condition, seconds);
 	}
 
-	Process server;
+	LocalServer server;
 
 	/// <summary>
-	/// Starts stubs/WebServer on a free port of this machine, serving the files of this test's folder
-	/// "www" (and the time), and points the game's URL prefixes at it ("prefix", or "prefix=/path").
+	/// Starts this machine's stand-in for the game's servers, answering the time as the time server
+	/// does, and points the game's URL prefixes at it ("prefix", or "prefix=/path").
 	/// </summary>
-	public string Serve(params string[] prefixes)
+	public LocalServer Serve(params string[] prefixes)
 	{
-		string www = Path.Combine(Folder, "www");
-		Directory.CreateDirectory(www);
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		string dll = Path.Combine(AppContext.BaseDirectory, "../../../../stubs/WebServer/bin/Debug/net10.0/WebServer.dll");
-		server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" " + port + " \"" + www + "\"") { RedirectStandardOutput = true });
-		server.StandardOutput.ReadLine();
-		string local = "http://127.0.0.1:" + port;
+		server = new LocalServer();
+		server.Files["/actualtime.cgi"] = Encoding.ASCII.GetBytes("<timestamp time=\"" + (DateTime.UtcNow - new DateTime(1970, 1, 1)).Ticks / 10 + "\" delay=\"0\"/>");
 		List<string> redirect = new List<string>();
 		foreach (string prefix in prefixes)
-			redirect.Add(prefix.Contains("=") ? prefix.Replace("=", "=" + local) : prefix + "=" + local);
+			redirect.Add(prefix.Contains("=") ? prefix.Replace("=", "=" + server.Url.TrimEnd('/')) : prefix + "=" + server.Url.TrimEnd('/'));
 		Set("UNITY_WWW_REDIRECT", string.Join(",", redirect) + "," + Environment.GetEnvironmentVariable("UNITY_WWW_REDIRECT"));
-		return www;
+		return server;
 	}
 
 	public void Dispose()
 	{
 		if (server != null)
-			server.Kill();
+			server.Dispose();
 		Host.Reset();
 		foreach (var pair in oldEnvironment)
 			Environment.SetEnvironmentVariable(pair.Key, pair.Value);
 		try { Directory.Delete(Folder, true); } catch (IOException) { }
+	}
+}
+
+/// <summary>
+/// This machine's stand-in for the game's servers in a test: answers the paths of Files (404 for
+/// others, 503 for all while Fail), holding back the second half of a body while Hold is reset.
+/// </summary>
+public sealed class LocalServer : IDisposable
+{
+	readonly HttpListener listener = new HttpListener();
+	public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+	public readonly List<string> Requests = new List<string>();
+	public readonly ManualResetEventSlim Hold = new ManualResetEventSlim(true);
+	public volatile bool Fail;
+	public readonly string Url;
+
+	public LocalServer()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		listener.Prefixes.Add(Url);
+		listener.Start();
+		new Thread(Serve) { IsBackground = true }.Start();
+	}
+
+	void Serve()
+	{
+		try
+		{
+			while (true)
+			{
+				HttpListenerContext context = listener.GetContext();
+				string path = context.Request.Url.AbsolutePath;
+				lock (Requests)
+					Requests.Add(path);
+				byte[] body = null;
+				context.Response.StatusCode = Fail ? 503 : Files.TryGetValue(path, out body) ? 200 : 404;
+				if (!Fail && body != null)
+				{
+					context.Response.ContentLength64 = body.Length;
+					context.Response.OutputStream.Write(body, 0, body.Length / 2);
+					context.Response.OutputStream.Flush();
+					Hold.Wait();
+					context.Response.OutputStream.Write(body, body.Length / 2, body.Length - body.Length / 2);
+				}
+				context.Response.Close();
+			}
+		}
+		catch (Exception)
+		{
+		}
+	}
+
+	public int Count(string path)
+	{
+		lock (Requests)
+			return Requests.Count(p => p == path);
+	}
+
+	public void Dispose()
+	{
+		Hold.Set();
+		listener.Close();
 	}
 }

@@ -11,6 +11,14 @@ using Xunit;
 /// <summary>Levels "a", "b", "c" (in a bundle) and the loader level, as SceneLoader's callers have them.</summary>
 public class SceneLoaderTests
 {
+	/// <summary>A server of the bundle of level "c".</summary>
+	static LocalServer Bundle()
+	{
+		LocalServer server = new LocalServer();
+		server.Files["/c.unity3d"] = Encoding.UTF8.GetBytes("c\nc\n");
+		return server;
+	}
+
 	static int cacheVersion;
 	static string bundleUrl;
 
@@ -68,32 +76,32 @@ public class SceneLoaderTests
 	[Fact]
 	public void ABundleLevelRetriesAfterAnErrorFillsHalfTheBarThenOpens()
 	{
-		using (BundleServer server = new BundleServer())
+		using (LocalServer server = Bundle())
 		using (Start("a"))
 		{
-			server.fail = true;
-			SceneLoader.LoadSceneFromBundle("c", server.url, 1);
+			server.Fail = true;
+			SceneLoader.LoadSceneFromBundle("c", server.Url + "c.unity3d", 1);
 			Assert.True(Host.RunUntil(() => Shown("Error") == "No connection", 2));
-			server.fail = false;
-			server.hold.Reset();
+			server.Fail = false;
+			server.Hold.Reset();
 			Host.Run(4.5f);
-			Assert.Equal(1, server.requests);
+			Assert.Equal(1, server.Requests.Count);
 			Assert.True(Host.RunUntil(() => Shown("Progress") == "25%", 2));
 			Assert.Equal("", Shown("Error"));
-			server.hold.Set();
+			server.Hold.Set();
 			Assert.True(Opened("c"));
-			Assert.True(SceneLoader.SceneBundleIsCached(server.url, 1));
+			Assert.True(SceneLoader.SceneBundleIsCached(server.Url + "c.unity3d", 1));
 		}
 	}
 
 	[Fact]
 	public void EscapeCancelsADownload()
 	{
-		using (BundleServer server = new BundleServer())
+		using (LocalServer server = Bundle())
 		using (Start("a"))
 		{
-			server.hold.Reset();
-			SceneLoader.LoadSceneFromBundle("c", server.url, 1);
+			server.Hold.Reset();
+			SceneLoader.LoadSceneFromBundle("c", server.Url + "c.unity3d", 1);
 			Assert.True(Host.RunUntil(() => Shown("Progress") == "25%", 2));
 			Host.PressKey(KeyCode.Escape);
 			Assert.True(Opened("a"));
@@ -103,76 +111,21 @@ public class SceneLoaderTests
 	[Fact]
 	public void FirstLaunchOpensTheMainLevelOfTheBundleAndANewCacheVersionClearsTheCache()
 	{
-		using (BundleServer server = new BundleServer())
+		using (LocalServer server = Bundle())
 		{
-			bundleUrl = server.url;
+			bundleUrl = server.Url + "c.unity3d";
 			using (Start(SceneLoader.SCENE_LOADER_NAME))
 			{
 				Assert.True(Opened("c"));
-				Assert.True(SceneLoader.SceneBundleIsCached(server.url, 1));
+				Assert.True(SceneLoader.SceneBundleIsCached(server.Url + "c.unity3d", 1));
 				SceneLoader.LoadScene("a");
 				Assert.True(Opened("a"));
-				Assert.True(SceneLoader.SceneBundleIsCached(server.url, 1));
+				Assert.True(SceneLoader.SceneBundleIsCached(server.Url + "c.unity3d", 1));
 				cacheVersion = 2;
 				SceneLoader.LoadScene("b");
 				Assert.True(Opened("b"));
-				Assert.False(SceneLoader.SceneBundleIsCached(server.url, 1));
+				Assert.False(SceneLoader.SceneBundleIsCached(server.Url + "c.unity3d", 1));
 			}
-		}
-	}
-
-	/// <summary>Serves the bundle of level "c"; answers 503 while failing, holds its second half while held.</summary>
-	sealed class BundleServer : IDisposable
-	{
-		readonly HttpListener listener = new HttpListener();
-		public readonly string url;
-		public readonly ManualResetEventSlim hold = new ManualResetEventSlim(true);
-		public volatile bool fail;
-		public int requests;
-
-		public BundleServer()
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			string root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-			probe.Stop();
-			url = root + "c.unity3d";
-			listener.Prefixes.Add(root);
-			listener.Start();
-			Task.Run(Serve);
-		}
-
-		void Serve()
-		{
-			byte[] bundle = Encoding.UTF8.GetBytes("c\nc\n");
-			while (true)
-			{
-				HttpListenerContext context;
-				try { context = listener.GetContext(); }
-				catch (Exception) { return; }
-				requests++;
-				try
-				{
-					if (fail)
-						context.Response.StatusCode = 503;
-					else
-					{
-						context.Response.ContentLength64 = bundle.Length;
-						context.Response.OutputStream.Write(bundle, 0, 2);
-						context.Response.OutputStream.Flush();
-						hold.Wait();
-						context.Response.OutputStream.Write(bundle, 2, 2);
-					}
-					context.Response.Close();
-				}
-				catch (Exception) { }
-			}
-		}
-
-		public void Dispose()
-		{
-			hold.Set();
-			listener.Close();
 		}
 	}
 }
