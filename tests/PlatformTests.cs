@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Threading.Tasks;
+using System.Threading;
 using com.shephertz.app42.paas.sdk.csharp.pushNotification;
 using RenriLin;
 using UnityEngine;
@@ -116,11 +116,13 @@ public class PlatformTests
 		List<string> done = new List<string>();
 		Action back = () => backs++;
 		UIHelper.onBackButtonPressedEvent += back;
-		Task.Run(() =>
+		Thread worker = new Thread(() =>
 		{
 			UIHelper.runOnUnityThread(() => done.Add("unity " + (Environment.CurrentManagedThreadId == main)));
 			UIHelper.runOnUiThread(() => done.Add("ui " + (Environment.CurrentManagedThreadId == main)));
-		}).Wait();
+		});
+		worker.Start();
+		worker.Join();
 		Assert.Empty(done);
 		Host.Step();
 		Assert.Equal(new[] { "unity True", "ui True" }, done);

@@ -7,7 +7,7 @@ using Xunit;
 public class RunTests
 {
 	/// <summary>Saved lives, last changed the given seconds ago today.</summary>
-	public static void Lives(int count, int secondsAgo)
+	static void Lives(int count, int secondsAgo)
 	{
 		DateTime now = DateTime.Now;
 		PlayerPrefs.SetInt("lives_count", count);

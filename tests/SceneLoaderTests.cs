@@ -85,7 +85,7 @@ public class SceneLoaderTests
 			server.Fail = false;
 			server.Hold.Reset();
 			Host.Run(4.5f);
-			Assert.Equal(1, server.Requests.Count);
+			Assert.Single(server.Requests);
 			Assert.True(Host.RunUntil(() => Shown("Progress") == "25%", 2));
 			Assert.Equal("", Shown("Error"));
 			server.Hold.Set();
