@@ -256,21 +256,27 @@ public class RunTests
 	}
 
 	[Fact]
-	public void PauseStopsTheRunAndResumeGoesOn()
+	public void PauseStopsTheRunAndItsAnimationsAndResumeGoesOn()
 	{
 		using (Play play = Play.Veteran())
 		{
 			play.Launch();
 			play.StartRun();
-			play.Do("send Game onPauseTap\nwait 0.1");
+			Assert.True(Play.Until(() => Host.SceneObjects().Any(go => go.GetComponent<EnemyCollider>()), 10));
+			Animator[] animators = Host.SceneObjects().Where(go => go.GetComponent<EnemyCollider>()).Select(go => go.transform.GetChild(0).GetComponent<Animator>()).ToArray();
+			animators[0].speed = 0.5f;
+			play.Do("wait 0.1\nsend Game onPauseTap\nwait 0.1");
 			float distance = Logic.main._distance;
 			float x = Play.Get<FieldMover>("Ground").fields[0].transform.position.x;
 			play.Do("wait 2");
 			Assert.Equal(distance, Logic.main._distance);
 			Assert.Equal(x, Play.Get<FieldMover>("Ground").fields[0].transform.position.x);
+			Assert.All(animators, animator => Assert.Equal(0, animator.speed));
 			play.Do("send Game onUnPause\nwait 1");
 			Assert.True(Logic.main._distance > distance);
 			Assert.True(Play.Get<FieldMover>("Ground").fields[0].transform.position.x < x);
+			Assert.Equal(0.5f, animators[0].speed);
+			Assert.All(animators.Skip(1), animator => Assert.Equal(1, animator.speed));
 			play.Do("send Game onSettingsTap\nwait 0.1");
 			Assert.True(Game.instance.isPaused);
 			Assert.True(Play.Shown("SettingsWindow"));

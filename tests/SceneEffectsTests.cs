@@ -45,27 +45,6 @@ public class SceneEffectsTests
 	}
 
 	[Fact]
-	public void PauseStopsTheRunsAnimationsAndResumeRestoresTheirSpeeds()
-	{
-		using (Play play = Run())
-		{
-			Animator[] animators = Host.SceneObjects().Where(go => go.GetComponent<EnemyCollider>()).Select(go => go.transform.GetChild(0).GetComponent<Animator>()).ToArray();
-			Assert.NotEmpty(animators);
-			animators[0].speed = 0.5f;
-			Transform field = Play.Get<FieldMover>("Ground").fields[0].transform;
-			play.Do("send Game onPauseTap");
-			float x = field.localPosition.x;
-			play.Do("wait 1");
-			Assert.Equal(x, field.localPosition.x);
-			Assert.All(animators, animator => Assert.Equal(0, animator.speed));
-			play.Do("send Game onUnPause\nwait 0.5");
-			Assert.True(field.localPosition.x < x - 200);
-			Assert.Equal(0.5f, animators[0].speed);
-			Assert.All(animators.Skip(1), animator => Assert.Equal(1, animator.speed));
-		}
-	}
-
-	[Fact]
 	public void ALetterTakesItsLetterFromTheWord()
 	{
 		using (Run())
