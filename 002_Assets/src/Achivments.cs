@@ -35,9 +35,20 @@ public class Achivments : MonoBehaviour {
 	void Update() {
 		if (Logic.main && Logic.main.distanceLenght > distance)
 			distance = Logic.main.distanceLenght;
+	}
+
+	/// <summary>
+	/// The counters are kept when the scene ends (a level load or the app quitting).
+	/// </summary>
+	void OnDestroy() {
+		Save();
+	}
+
+	void Save() {
 		SPlayerPrefs.SetInt("level_taps", taps);
 		SPlayerPrefs.SetInt("level_obstacles", obstacles);
 		SPlayerPrefs.SetInt("level_distance", distance);
+		SPlayerPrefs.Save();
 	}
 
 	public int TapsTarget { get { return 20 * (currentLevel + 1); } }
@@ -93,7 +104,6 @@ public class Achivments : MonoBehaviour {
 		SPlayerPrefs.SetInt("level", currentLevel);
 		for (int i = 1; i <= 3; i++)
 			SPlayerPrefs.SetInt("level_skipped_" + i, 0);
-		Update();
-		SPlayerPrefs.Save();
+		Save();
 	}
 }
