@@ -36,7 +36,7 @@ public class AroundTests
 		{
 			PlayerPrefs.SetInt("first_day", -2);
 			play.Launch();
-			Assert.True(Play.Until(() => SplashScreen.instance.canContinue, 10));
+			Assert.True(Play.Wait(() => SplashScreen.instance.canContinue));
 			play.Do("wait 0.1");
 			Assert.Null(Play.Find("DailyRewards"));
 			Assert.True(Play.Find("Menu").activeSelf);
@@ -53,7 +53,7 @@ public class AroundTests
 		PlayerPrefs.SetInt("last_reward_month_test", last.Month);
 		PlayerPrefs.SetInt("last_reward_stage_test", stage);
 		play.Launch();
-		Play.Until(() => SplashScreen.instance.canContinue, 10);
+		Assert.True(Play.Wait(() => SplashScreen.instance.canContinue));
 		play.Do("wait 0.1");
 	}
 
@@ -78,7 +78,7 @@ public class AroundTests
 			Assert.True(Play.Shown("MoreGames"));
 			// The same day, nothing shows.
 			play.Launch();
-			Play.Until(() => SplashScreen.instance.canContinue, 10);
+			Assert.True(Play.Wait(() => SplashScreen.instance.canContinue));
 			play.Do("wait 0.1");
 			Assert.Null(Play.Find("DailyRewards"));
 		}

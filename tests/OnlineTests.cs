@@ -35,18 +35,6 @@ public class OnlineTests
 			+ ",\"country\":\"" + country + "\",\"name\":\"" + name + "\"" + more + "}";
 	}
 
-	/// <summary>Frames paced in real time, as the Parse stand-in answers on other threads, until the condition holds.</summary>
-	public static bool Wait(Func<bool> condition, int milliseconds = 10000)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!condition() && clock.ElapsedMilliseconds < milliseconds)
-		{
-			Host.Step();
-			Thread.Sleep(1);
-		}
-		return condition();
-	}
-
 	/// <summary>The redirect that lets the network check (TestNetworckConnetion) reach a local server.</summary>
 	static string Network(LocalServer server)
 	{
@@ -78,7 +66,7 @@ public class OnlineTests
 		using (Play play = Player(500, new[] { User("tmp1", serverScore) }))
 		{
 			play.Do("wait 1\nsend Game playGame\nwait 1");
-			Wait(() => Convert.ToInt32(Server("username", "tmp1")["score"]) == expected);
+			Assert.True(Play.Wait(() => Convert.ToInt32(Server("username", "tmp1")["score"]) == expected));
 			Thread.Sleep(100);
 			Assert.Equal(expected, Convert.ToInt32(Server("username", "tmp1")["score"]));
 			Assert.Equal(500, PlayerPrefs.GetInt("storage_score"));
@@ -110,15 +98,16 @@ public class OnlineTests
 			IEnumerable<string> users = Enumerable.Range(1, 300).Select(k => User("u" + k, 10 * k, here)).Append(User("tmp1", 1505, here));
 			using (Play play = Player(1505, users, Network(server)))
 			{
+				Assert.True(Play.Wait(() => TestNetworckConnetion.isConnected));
 				play.Do("wait 1\nsend Game playGame\nsend Game OnRankingWindow\nwait 1\nsend RankingWindow " + tab);
-				Assert.True(Wait(() => Row(151) == "Me 1505 m *"));
+				Assert.True(Play.Wait(() => Row(151) == "Me 1505 m *"));
 				Assert.Equal("u151 1510 m", Row(150));
 				Assert.True(Row(132) != null && Row(170) != null && Row(131) == null && Row(171) == null);
 				// Scrolling up to place 100 asks for the block above; place 12 is read from it.
 				Host.Find(list).transform.localPosition = new Vector3(0, 99 * 80, 0);
 				Host.Step();
 				Host.Find(list).transform.localPosition = new Vector3(0, 30 * 80, 0);
-				Assert.True(Wait(() => Row(12) == "u289 2890 m"));
+				Assert.True(Play.Wait(() => Row(12) == "u289 2890 m"));
 				Assert.Null(Row(170));
 			}
 		}
@@ -134,12 +123,13 @@ public class OnlineTests
 				User("d", 300, here), User("e", 200, here), User("f", 100, here) };
 			using (Play play = Player(500, users, Network(server)))
 			{
+				Assert.True(Play.Wait(() => TestNetworckConnetion.isConnected));
 				play.Do("wait 1\nsend Game playGame\nsend Game OnRankingWindow\nwait 1\nsend RankingWindow SetActiveLocal");
-				Assert.True(Wait(() => Row(3) == "Me 500 m *"));
+				Assert.True(Play.Wait(() => Row(3) == "Me 500 m *"));
 				Assert.Equal(new[] { "b 700 m", "c 600 m", "Me 500 m *", "d 300 m", "e 200 m", null },
 					Enumerable.Range(1, 6).Select(Row));
 				play.Do("send RankingWindow SetActiveGlobal");
-				Assert.True(Wait(() => Row(1) == "abroad 900 m"));
+				Assert.True(Play.Wait(() => Row(1) == "abroad 900 m"));
 			}
 		}
 	}
@@ -167,8 +157,9 @@ public class OnlineTests
 		using (LocalServer server = new LocalServer())
 		using (Play play = Player(500, users, Network(server), "FB_USER=2000:Zed", "FB_FRIENDS=1001,1002"))
 		{
+			Assert.True(Play.Wait(() => TestNetworckConnetion.isConnected));
 			play.Do("wait 1\nsend Game OnRankingWindow\nwait 1\nsend RankingWindow Login");
-			Assert.True(Wait(() => Row(2) == "Zed 500 m *"));
+			Assert.True(Play.Wait(() => Row(2) == "Zed 500 m *"));
 			Assert.Equal(new[] { "ann 900 m", "bob 300 m", null }, new[] { 1, 3, 4 }.Select(Row));
 			ParseUser me = Server("facebookId", 2000L);
 			Assert.Equal(me.ObjectId, ParseUser.CurrentUser.ObjectId);
@@ -177,8 +168,8 @@ public class OnlineTests
 			Assert.Equal(true, Server("username", "tmp1")["fbLogged"]);
 
 			play.Do("send RankingWindow Logout");
-			Assert.True(Wait(() => ParseUser.CurrentUser != null && ParseUser.CurrentUser.Username == "tmp1" && Row(1) == "Player 500 m *"));
-			Assert.True(Wait(() => Convert.ToInt32(Server("username", "tmp1")["score"]) == 500));
+			Assert.True(Play.Wait(() => ParseUser.CurrentUser != null && ParseUser.CurrentUser.Username == "tmp1" && Row(1) == "Player 500 m *"));
+			Assert.True(Play.Wait(() => Convert.ToInt32(Server("username", "tmp1")["score"]) == 500));
 			Assert.True(Play.Shown("LoginButton") && !Play.Shown("LogoutButton"));
 		}
 	}
@@ -202,7 +193,7 @@ public class OnlineTests
 		{
 			play.Do("wait 1\nshow ShopWindow\nsend ShopManager BuySkin 2");
 			Assert.True(FB.IsLoggedIn);
-			Assert.True(Wait(() => Server("facebookId", 2000L) != null && Server("facebookId", 2000L).ContainsKey("name")));
+			Assert.True(Play.Wait(() => Server("facebookId", 2000L) != null && Server("facebookId", 2000L).ContainsKey("name")));
 			play.Do("send ShopManager BuySkin 2\nwait 1");
 			Assert.Equal("2 / 3", Play.Get<Text>("InvitedFriends").text);
 			Assert.Equal(0, ShopManager.main.choosenSkin);

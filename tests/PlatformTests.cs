@@ -31,11 +31,12 @@ public class PlatformTests
 				ZenrefenHolder.OnZenrefenClick += url => wall = url;
 				play.Do("send DailyRewards Share\nwait 35");
 				Assert.Equal("I recieved 3 coins", shared);
+				// Asked at 1, 11, 21 and 31 s; the last request reaches the server on its own thread.
+				Assert.True(SpinWait.SpinUntil(() => server.Count(campaigns) == 4, 10000));
 				Assert.Equal(1, server.Count("/syrevex/tracking/add"));
-				Assert.Equal(4, server.Count(campaigns));
 
 				play.Do("send Game playGame\nwait 1\nsend Game onPauseTap\nshow PauseWindow");
-				Assert.True(OnlineTests.Wait(() => Play.Get<SpriteRenderer>("AdIcon").sprite?.texture.height == 120));
+				Assert.True(Play.Wait(() => Play.Get<SpriteRenderer>("AdIcon").sprite?.texture.height == 120));
 				play.Do("send AdIcon OnZenreFenClick");
 				Assert.StartsWith("https://web.adserver.example/wall?a=YOUR_APP_ID&k=YOUR_APP_KEY&advuid=", wall);
 
@@ -101,6 +102,7 @@ public class PlatformTests
 		using (Play play = new Play())
 		{
 			play.Launch();
+			Assert.True(Play.Wait(() => SplashScreen.instance.canContinue));
 			play.Do("wait 1\nsend Game onTap\nsend Game onTap");
 			Assert.Equal(GPConnectionState.STATE_CONNECTED, GooglePlayConnection.state);
 			Assert.True(GooglePlayManager.instance.achievementsLoaded);
@@ -121,17 +123,23 @@ public class PlatformTests
 			UIHelper.runOnUnityThread(() => done.Add("unity " + (Environment.CurrentManagedThreadId == main)));
 			UIHelper.runOnUiThread(() => done.Add("ui " + (Environment.CurrentManagedThreadId == main)));
 		});
-		worker.Start();
-		worker.Join();
-		Assert.Empty(done);
-		Host.Step();
-		Assert.Equal(new[] { "unity True", "ui True" }, done);
-		Host.PressKey(KeyCode.Escape);
-		Host.Step();
-		Host.Step();
-		UIHelper.onBackButtonPressedEvent -= back;
-		Host.Reset();
-		Assert.Equal(1, backs);
+		try
+		{
+			worker.Start();
+			worker.Join();
+			Assert.Empty(done);
+			Host.Step();
+			Assert.Equal(new[] { "unity True", "ui True" }, done);
+			Host.PressKey(KeyCode.Escape);
+			Host.Step();
+			Host.Step();
+			Assert.Equal(1, backs);
+		}
+		finally
+		{
+			UIHelper.onBackButtonPressedEvent -= back;
+			Host.Reset();
+		}
 	}
 
 	[Fact]
@@ -157,7 +165,7 @@ public class PlatformTests
 			Parse.ParseStore.Reset();
 			new GameObject("parseTest").AddComponent<parseTest>();
 			// getUsers skips the best 300.
-			Assert.True(OnlineTests.Wait(() => Host.Logged.Contains("Log: name = n1")));
+			Assert.True(Play.Wait(() => Host.Logged.Contains("Log: name = n1")));
 			Assert.Contains("Log: score = 1", Host.Logged);
 			Assert.DoesNotContain("Log: name = n2", Host.Logged);
 		}

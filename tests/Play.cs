@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.IO;
 using System.Reflection;
@@ -154,6 +155,21 @@ public sealed class Play : IDisposable
 	public static bool Until(Func<bool> condition, float seconds = 60)
 	{
 		return Host.RunUntil(condition, seconds);
+	}
+
+	/// <summary>
+	/// Frames paced in real time until the condition holds, for an answer that comes on another thread
+	/// (a download, a Parse answer): false once the deadline has passed.
+	/// </summary>
+	public static bool Wait(Func<bool> condition, int milliseconds = 10000)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition() && clock.ElapsedMilliseconds < milliseconds)
+		{
+			Host.Step();
+			Thread.Sleep(1);
+		}
+		return condition();
 	}
 
 	LocalServer server;

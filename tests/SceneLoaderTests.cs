@@ -53,7 +53,7 @@ public class SceneLoaderTests
 
 	static bool Opened(string level)
 	{
-		return Host.RunUntil(() => Application.loadedLevelName == level && Host.Find("in " + level) != null, 2);
+		return Play.Wait(() => Application.loadedLevelName == level && Host.Find("in " + level) != null);
 	}
 
 	[Fact]
@@ -81,12 +81,12 @@ public class SceneLoaderTests
 		{
 			server.Fail = true;
 			SceneLoader.LoadSceneFromBundle("c", server.Url + "c.unity3d", 1);
-			Assert.True(Host.RunUntil(() => Shown("Error") == "No connection", 2));
+			Assert.True(Play.Wait(() => Shown("Error") == "No connection"));
 			server.Fail = false;
 			server.Hold.Reset();
 			Host.Run(4.5f);
 			Assert.Single(server.Requests);
-			Assert.True(Host.RunUntil(() => Shown("Progress") == "25%", 2));
+			Assert.True(Play.Wait(() => Shown("Progress") == "25%"));
 			Assert.Equal("", Shown("Error"));
 			server.Hold.Set();
 			Assert.True(Opened("c"));
@@ -102,7 +102,7 @@ public class SceneLoaderTests
 		{
 			server.Hold.Reset();
 			SceneLoader.LoadSceneFromBundle("c", server.Url + "c.unity3d", 1);
-			Assert.True(Host.RunUntil(() => Shown("Progress") == "25%", 2));
+			Assert.True(Play.Wait(() => Shown("Progress") == "25%"));
 			Host.PressKey(KeyCode.Escape);
 			Assert.True(Opened("a"));
 		}

@@ -363,7 +363,7 @@ namespace UnityEngine
             stepping = true;
             try
             {
-                WaitForDownloads();
+                PublishDownloads();
                 keysNow.Clear();
                 keysNow.UnionWith(keysPending);
                 keysPending.Clear();
@@ -438,12 +438,14 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.target.destroyed);
         }
 
-        static void WaitForDownloads()
+        static void PublishDownloads()
         {
-            downloads.RemoveAll(w => w.isDone);
-            // Lets a running download finish within the next frame or two of game time (at most 0.1 s of real time a frame).
+            // Lets a running download finish within the next frame or two of game time (at most 0.1 s of real time a frame),
+            // then shows the scripts what each download has done, until the next frame.
             try { if (downloads.Count > 0) Task.WaitAll(downloads.Select(w => w.task).ToArray(), 100); }
             catch (AggregateException) { }
+            foreach (WWW w in downloads) w.Publish();
+            downloads.RemoveAll(w => w.isDone);
         }
 
         static void CheckTriggers()

@@ -15,8 +15,12 @@ namespace UnityEngine
 
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         internal readonly Task task;
-        volatile bool done;
+        readonly int cacheVersion;
+        // Written by the download's thread; the scripts see them as Publish left them between frames.
+        volatile bool finished;
         long received, total = -1;
+        bool done;
+        float shownProgress;
         byte[] data;
         string failure;
         AssetBundle bundle;
@@ -26,13 +30,23 @@ namespace UnityEngine
         WWW(string url, int cacheVersion)
         {
             this.url = url;
-            task = Task.Run(() => Download(cacheVersion));
+            this.cacheVersion = cacheVersion;
+            task = Task.Run(Download);
             Engine.downloads.Add(this);
+        }
+
+        // Called by the engine between frames, as Unity updates a download: nothing the scripts read changes within a frame.
+        internal void Publish()
+        {
+            if (done) return;
+            shownProgress = total > 0 ? (float)Interlocked.Read(ref received) / total : 0f;
+            done = finished;
+            if (done && failure == null && cacheVersion >= 0) Caching.Record(url, cacheVersion);
         }
 
         public string url { get; private set; }
         public bool isDone => done;
-        public float progress => done ? 1f : total > 0 ? (float)Interlocked.Read(ref received) / total : 0f;
+        public float progress => done ? 1f : shownProgress;
         public string error => done ? failure : null;
         public byte[] bytes => done ? data ?? new byte[0] : new byte[0];
         public string text => done && data != null ? new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF') : "";
@@ -84,7 +98,7 @@ namespace UnityEngine
             return url;
         }
 
-        async Task Download(int cacheVersion)
+        async Task Download()
         {
             try
             {
@@ -104,7 +118,6 @@ namespace UnityEngine
                     }
                     data = buffer.ToArray();
                     if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;
-                    else if (cacheVersion >= 0) Caching.Record(url, cacheVersion);
                 }
             }
             catch (Exception e)
@@ -113,7 +126,7 @@ namespace UnityEngine
             }
             finally
             {
-                done = true;
+                finished = true;
             }
         }
     }
