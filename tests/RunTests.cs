@@ -31,7 +31,7 @@ public class RunTests
 			Assert.False(Play.Find("Menu").activeSelf);
 			Assert.Equal(GameScene.CEILING, Play.Runner.transform.localPosition.y);
 			float distance = Logic.main._distance;
-			Assert.True(distance > 30, "distance " + distance);
+			Assert.True(distance > 15, "distance " + distance);
 			Assert.Contains("Distance: " + (int)distance + " m", play.Do("screen"));
 			// A second tap on play makes no second runner.
 			GameObject runner = Play.Runner;

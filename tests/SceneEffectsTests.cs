@@ -29,11 +29,11 @@ public class SceneEffectsTests
 		using (Play play = Run())
 		{
 			FieldMover ground = Play.Get<FieldMover>("Ground");
-			Assert.Equal(100, Logic.main._currentSpeed);
-			Assert.Equal(500, ground.speed);
-			Assert.Equal(200, Play.Get<FieldMover>("Background").speed);
-			Assert.Equal(20 + 50, Play.Get<FieldMover>("Clouds").speed);
-			Assert.True(Play.Until(() => Order(ground) == "1,2,0", 5));
+			Assert.Equal(50, Logic.main._currentSpeed);
+			Assert.Equal(250, ground.speed);
+			Assert.Equal(100, Play.Get<FieldMover>("Background").speed);
+			Assert.Equal(20 + 25, Play.Get<FieldMover>("Clouds").speed);
+			Assert.True(Play.Until(() => Order(ground) == "1,2,0", 10));
 			float x = ground.fields[0].transform.localPosition.x;
 			Assert.InRange(x, -20, 0);
 			Assert.Equal(x + 2048, ground.fields[1].transform.localPosition.x, 1);
@@ -49,7 +49,7 @@ public class SceneEffectsTests
 	{
 		using (Run())
 		{
-			Assert.True(Play.Until(() => Host.SceneObjects().Exists(go => go.GetComponent<Letter>()), 20));
+			Assert.True(Play.Until(() => Host.SceneObjects().Exists(go => go.GetComponent<Letter>()), 40));
 			Letter letter = Host.SceneObjects().Find(go => go.GetComponent<Letter>()).GetComponent<Letter>();
 			Host.Step();
 			Assert.Contains(letter.letter, "LAMP");

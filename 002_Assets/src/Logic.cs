@@ -24,7 +24,7 @@ public class Logic : MonoBehaviour {
 	const float GROUND_KOEFF = 5f;
 	const float METERS_PER_UNIT = 0.018f;
 
-	public float startSpeed = 100;
+	public float startSpeed = 50;
 
 	public float _distance;
 	public int distanceLenght;
