@@ -34,21 +34,21 @@ public class AroundTests
 	{
 		using (Play play = Play.Veteran())
 		{
-			PlayerPrefs.SetInt("first_day", -2);
 			play.Launch();
 			Assert.True(Play.Until(() => SplashScreen.instance.canContinue, 10));
 			play.Do("wait 0.1");
 			Assert.Null(Play.Find("DailyRewards"));
+			Assert.Equal(-1, PlayerPrefs.GetInt("first_day", -1));
 			Assert.True(Play.Find("Menu").activeSelf);
 		}
 	}
 
 	/// <summary>A later launch of a veteran on the given day, the last reward claimed as given.</summary>
-	static void Rewards(Play play, DateTime today, DateTime last, int stage)
+	static void Rewards(Play play, DateTime today, DateTime last, int stage, int firstDay = -2)
 	{
 		long micros = (today - new DateTime(1970, 1, 1)).Ticks / 10;
 		play.Serve("http://nist.time.gov/actualtime.cgi=/time.xml").Files["/time.xml"] = System.Text.Encoding.ASCII.GetBytes("<timestamp time=\"" + micros + "\" delay=\"0\"/>");
-		PlayerPrefs.SetInt("first_day", -2);
+		PlayerPrefs.SetInt("first_day", firstDay);
 		PlayerPrefs.SetInt("last_reward_day_test", last.Day);
 		PlayerPrefs.SetInt("last_reward_month_test", last.Month);
 		PlayerPrefs.SetInt("last_reward_stage_test", stage);
@@ -63,7 +63,15 @@ public class AroundTests
 		using (Play play = Play.Veteran())
 		{
 			DateTime today = DateTime.UtcNow;
-			Rewards(play, today, today.AddDays(-1), 2);
+			// The first day keeps the gifts hidden; a later day shows them and ends that wait.
+			Rewards(play, today, today.AddDays(-1), 2, -1);
+			Assert.Null(Play.Find("DailyRewards"));
+			Assert.Equal(today.Day, PlayerPrefs.GetInt("first_day"));
+			PlayerPrefs.SetInt("first_day", today.AddDays(-1).Day);
+			play.Launch();
+			Play.Until(() => SplashScreen.instance.canContinue, 10);
+			play.Do("wait 0.1");
+			Assert.Equal(-2, PlayerPrefs.GetInt("first_day"));
 			Assert.True(Play.Shown("TapTitle"));
 			play.Do("send DailyRewards OpenGift\nwait 0.5");
 			Assert.True(Play.Get<Animator>("Gift3").GetBool("Opened"));

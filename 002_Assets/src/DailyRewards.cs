@@ -63,19 +63,6 @@ public class DailyRewards : MonoBehaviour
 	/// </summary>
 	IEnumerator Start () 
 	{
-		// The first session stores its day here, so gifts stay hidden until a later day; -2 marks
-		// that first-day wait as over.
-		int firstDay = SPlayerPrefs.GetInt("first_day", -1);
-		if(firstDay == -1)
-			SPlayerPrefs.SetInt("first_day", currentDate.Day);
-		
-		if(firstDay == currentDate.Day)
-		{
-			DisableDailyRewards();
-			yield break;
-		}
-		SPlayerPrefs.SetInt("first_day", -2);
-		
 		// Once dateChecked is set (also by DisableDailyRewards) the screen is not shown again, and
 		// it is skipped until the tutorial is done.
 		if(dateChecked || Game.instance.TutorialCompleted == 0)
@@ -89,6 +76,19 @@ public class DailyRewards : MonoBehaviour
 		
 		if(!light.activeSelf)
 			yield break;
+		
+		// The first session stores its day here, so gifts stay hidden until a later day; -2 marks
+		// that first-day wait as over.
+		int firstDay = SPlayerPrefs.GetInt("first_day", -1);
+		if(firstDay == -1)
+			SPlayerPrefs.SetInt("first_day", currentDate.Day);
+		
+		if(currentDate.Day == SPlayerPrefs.GetInt("first_day", -1))
+		{
+			DisableDailyRewards();
+			yield break;
+		}
+		SPlayerPrefs.SetInt("first_day", -2);
 		
 		giftOpened = false;
 		
