@@ -266,9 +266,8 @@ public class AroundTests
 		{
 			PlayerPrefs.SetInt("money", 30);
 			play.Launch();
-			ShopManager.main.skipTaskNum = 2;
-			play.Do("show SkipTaskWindow\nsend ShopManager BuySkipTask 50");
-			Assert.True(Play.Shown("EnoughMoneyWindow"));
+			play.Do("send UIManager OpenSkipTask 2\nsend ShopManager BuySkipTask 50");
+			Assert.True(Play.Shown("SkipTaskWindow") && Play.Shown("EnoughMoneyWindow"));
 			Assert.Equal("20", Play.Get<TextMesh>("EnoughMoneyText").text);
 			Assert.False(Achivments.main.task_skipped_2);
 			play.Do("send ShopManager BuySkipTask 25");
@@ -306,8 +305,7 @@ public class AroundTests
 			Assert.True(Play.Until(() => Play.Shown("ProgressStep3"), 2));
 			Assert.False(Play.Shown("ProgressStep4"));
 			// A skipped task counts as done; the last one done levels up.
-			ShopManager.main.skipTaskNum = 2;
-			play.Do("hide MissionWindow\nsend ShopManager BuySkipTask 0\nshow MissionWindow\nwait 0.1");
+			play.Do("hide MissionWindow\nsend UIManager OpenSkipTask 2\nsend ShopManager BuySkipTask 0\nshow MissionWindow\nwait 0.1");
 			Assert.True(Play.Shown("Check2"));
 			Achivments.main.distance = 199;
 			Logic.main._distance = 200;

@@ -89,6 +89,14 @@ public class UIManager : MonoBehaviour {
 		PauseButton.SetActive(true);
 	}
 
+	/// <summary>
+	/// A level window's task button (1..3): the skip window for that task.
+	/// </summary>
+	public void OpenSkipTask(int num) {
+		ShopManager.main.skipTaskNum = num;
+		skipTaskWindow.SetActive(true);
+	}
+
 	public void CloseSkipTask() {
 		skipTaskWindow.SetActive(false);
 	}
