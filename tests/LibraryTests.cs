@@ -178,11 +178,10 @@ public class LibraryTests
 		using (Level(() => Make<FPSMeter>("FPS").textMesh = text = Make<TextMesh>("FPSText")))
 		{
 			Assert.Equal(30, Application.targetFrameRate);
-			Host.StepSeconds = 1f / 16;
 			Host.Run(0.4f);
 			Assert.Equal("", text.text);
-			Host.Run(0.6f);
-			Assert.Equal("FPS: 16", text.text);
+			Host.Run(0.2f);
+			Assert.Equal("FPS: 30", text.text);
 		}
 	}
 

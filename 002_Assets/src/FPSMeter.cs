@@ -33,7 +33,7 @@ public class FPSMeter : MonoBehaviour
 			accum = 0.0F;
 			frames = 0;
 
-            textMesh.text = "FPS: " + ((int)fps).ToString();
+            textMesh.text = "FPS: " + Mathf.RoundToInt(fps).ToString();
         }
 	}
 }
