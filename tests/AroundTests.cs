@@ -69,7 +69,7 @@ public class AroundTests
 			Assert.Equal(today.Day, PlayerPrefs.GetInt("first_day"));
 			PlayerPrefs.SetInt("first_day", today.AddDays(-1).Day);
 			play.Launch();
-			Play.Until(() => SplashScreen.instance.canContinue, 10);
+			Assert.True(OnlineTests.Wait(() => SplashScreen.instance.canContinue));
 			play.Do("wait 0.1");
 			Assert.Equal(-2, PlayerPrefs.GetInt("first_day"));
 			Assert.True(Play.Shown("TapTitle"));
