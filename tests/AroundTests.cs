@@ -34,21 +34,21 @@ public class AroundTests
 	{
 		using (Play play = Play.Veteran())
 		{
-			PlayerPrefs.SetInt("first_day", -2);
 			play.Launch();
 			Assert.True(Play.Wait(() => SplashScreen.instance.canContinue));
 			play.Do("wait 0.1");
 			Assert.Null(Play.Find("DailyRewards"));
+			Assert.Equal(-1, PlayerPrefs.GetInt("first_day", -1));
 			Assert.True(Play.Find("Menu").activeSelf);
 		}
 	}
 
 	/// <summary>A later launch of a veteran on the given day, the last reward claimed as given.</summary>
-	static void Rewards(Play play, DateTime today, DateTime last, int stage)
+	static void Rewards(Play play, DateTime today, DateTime last, int stage, int firstDay = -2)
 	{
 		long micros = (today - new DateTime(1970, 1, 1)).Ticks / 10;
 		play.Serve("http://nist.time.gov/actualtime.cgi=/time.xml").Files["/time.xml"] = System.Text.Encoding.ASCII.GetBytes("<timestamp time=\"" + micros + "\" delay=\"0\"/>");
-		PlayerPrefs.SetInt("first_day", -2);
+		PlayerPrefs.SetInt("first_day", firstDay);
 		PlayerPrefs.SetInt("last_reward_day_test", last.Day);
 		PlayerPrefs.SetInt("last_reward_month_test", last.Month);
 		PlayerPrefs.SetInt("last_reward_stage_test", stage);
@@ -63,7 +63,15 @@ public class AroundTests
 		using (Play play = Play.Veteran())
 		{
 			DateTime today = DateTime.UtcNow;
-			Rewards(play, today, today.AddDays(-1), 2);
+			// The first day keeps the gifts hidden; a later day shows them and ends that wait.
+			Rewards(play, today, today.AddDays(-1), 2, -1);
+			Assert.Null(Play.Find("DailyRewards"));
+			Assert.Equal(today.Day, PlayerPrefs.GetInt("first_day"));
+			PlayerPrefs.SetInt("first_day", today.AddDays(-1).Day);
+			play.Launch();
+			Assert.True(OnlineTests.Wait(() => SplashScreen.instance.canContinue));
+			play.Do("wait 0.1");
+			Assert.Equal(-2, PlayerPrefs.GetInt("first_day"));
 			Assert.True(Play.Shown("TapTitle"));
 			play.Do("send DailyRewards OpenGift\nwait 0.5");
 			Assert.True(Play.Get<Animator>("Gift3").GetBool("Opened"));
@@ -258,9 +266,8 @@ public class AroundTests
 		{
 			PlayerPrefs.SetInt("money", 30);
 			play.Launch();
-			ShopManager.main.skipTaskNum = 2;
-			play.Do("show SkipTaskWindow\nsend ShopManager BuySkipTask 50");
-			Assert.True(Play.Shown("EnoughMoneyWindow"));
+			play.Do("send UIManager OpenSkipTask 2\nsend ShopManager BuySkipTask 50");
+			Assert.True(Play.Shown("SkipTaskWindow") && Play.Shown("EnoughMoneyWindow"));
 			Assert.Equal("20", Play.Get<TextMesh>("EnoughMoneyText").text);
 			Assert.False(Achivments.main.task_skipped_2);
 			play.Do("send ShopManager BuySkipTask 25");
@@ -298,8 +305,7 @@ public class AroundTests
 			Assert.True(Play.Until(() => Play.Shown("ProgressStep3"), 2));
 			Assert.False(Play.Shown("ProgressStep4"));
 			// A skipped task counts as done; the last one done levels up.
-			ShopManager.main.skipTaskNum = 2;
-			play.Do("hide MissionWindow\nsend ShopManager BuySkipTask 0\nshow MissionWindow\nwait 0.1");
+			play.Do("hide MissionWindow\nsend UIManager OpenSkipTask 2\nsend ShopManager BuySkipTask 0\nshow MissionWindow\nwait 0.1");
 			Assert.True(Play.Shown("Check2"));
 			Achivments.main.distance = 199;
 			Logic.main._distance = 200;
