@@ -34,9 +34,7 @@ public class AroundTests
 	{
 		using (Play play = Play.Veteran())
 		{
-			play.Launch();
-			Assert.True(Play.Wait(() => SplashScreen.instance.canContinue));
-			play.Do("wait 0.1");
+			Relaunch(play);
 			Assert.Null(Play.Find("DailyRewards"));
 			Assert.Equal(-1, PlayerPrefs.GetInt("first_day", -1));
 			Assert.True(Play.Find("Menu").activeSelf);
@@ -52,6 +50,12 @@ public class AroundTests
 		PlayerPrefs.SetInt("last_reward_day_test", last.Day);
 		PlayerPrefs.SetInt("last_reward_month_test", last.Month);
 		PlayerPrefs.SetInt("last_reward_stage_test", stage);
+		Relaunch(play);
+	}
+
+	/// <summary>The app launched (again), once the splash has had the time's answer.</summary>
+	static void Relaunch(Play play)
+	{
 		play.Launch();
 		Assert.True(Play.Wait(() => SplashScreen.instance.canContinue));
 		play.Do("wait 0.1");
@@ -68,9 +72,7 @@ public class AroundTests
 			Assert.Null(Play.Find("DailyRewards"));
 			Assert.Equal(today.Day, PlayerPrefs.GetInt("first_day"));
 			PlayerPrefs.SetInt("first_day", today.AddDays(-1).Day);
-			play.Launch();
-			Assert.True(OnlineTests.Wait(() => SplashScreen.instance.canContinue));
-			play.Do("wait 0.1");
+			Relaunch(play);
 			Assert.Equal(-2, PlayerPrefs.GetInt("first_day"));
 			Assert.True(Play.Shown("TapTitle"));
 			play.Do("send DailyRewards OpenGift\nwait 0.5");
@@ -85,9 +87,7 @@ public class AroundTests
 			Assert.True(Play.Shown("MainMenu"));
 			Assert.True(Play.Shown("MoreGames"));
 			// The same day, nothing shows.
-			play.Launch();
-			Assert.True(Play.Wait(() => SplashScreen.instance.canContinue));
-			play.Do("wait 0.1");
+			Relaunch(play);
 			Assert.Null(Play.Find("DailyRewards"));
 		}
 	}
