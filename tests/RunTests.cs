@@ -9,12 +9,22 @@ public class RunTests
 	/// <summary>Saved lives, last changed the given seconds ago today.</summary>
 	static void Lives(int count, int secondsAgo)
 	{
+		StartOfASecond();
 		DateTime now = DateTime.Now;
 		PlayerPrefs.SetInt("lives_count", count);
 		PlayerPrefs.SetInt("lives_date_day", now.Day);
 		PlayerPrefs.SetInt("lives_date_hour", now.Hour);
 		PlayerPrefs.SetInt("lives_date_minute", now.Minute);
 		PlayerPrefs.SetInt("lives_date_second", now.Second - secondsAgo);
+	}
+
+	/// <summary>
+	/// The lives' times are whole seconds of the real clock: this waits for a new second, so that
+	/// what the test does next is counted within it.
+	/// </summary>
+	static void StartOfASecond()
+	{
+		System.Threading.Thread.Sleep(1000 - DateTime.Now.Millisecond);
 	}
 
 	[Fact]
@@ -451,6 +461,7 @@ public class RunTests
 		{
 			play.Launch();
 			play.StartRun();
+			StartOfASecond();
 			Play.Touch(PlayDirector.main.p_e_spike, "spike_90");
 			Assert.Equal(8, Logic.life);
 			play.Do("wait 1.1");
