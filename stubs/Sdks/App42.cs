@@ -4,8 +4,6 @@ namespace com.shephertz.app42.paas.sdk.csharp
 {
     public interface App42CallBack
     {
-        void OnSuccess(object response);
-        void OnException(System.Exception ex);
     }
 }
 

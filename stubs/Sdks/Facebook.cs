@@ -22,7 +22,7 @@ public class FBResult
     public string Error;
 }
 
-public enum HttpMethod { GET, POST }
+public enum HttpMethod { GET }
 
 public sealed class FB
 {
@@ -33,12 +33,6 @@ public sealed class FB
     public static bool IsLoggedIn { get; private set; }
     public static string UserId { get; private set; } = "";
     public static string AccessToken { get; private set; } = "";
-
-    public static void Init(Action onInitComplete)
-    {
-        if (onInitComplete != null)
-            onInitComplete();
-    }
 
     public static void Login(string scope, FacebookDelegate callback)
     {

@@ -1,6 +1,6 @@
 // Stand-in for the Google Play plugin (Stan's Assets "Android Native"-style API; not the real plugin):
 // SA_Singleton<T>, the Play Games connection, achievements, Google Analytics and in-app billing.
-// Nothing reaches Google: every call is remembered and logged with Debug.Log.
+// Nothing reaches Google: every call is logged with Debug.Log, and remembered where it is read back.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -24,7 +24,7 @@ public class SA_Singleton<T> : MonoBehaviour where T : MonoBehaviour
     }
 }
 
-public enum GPConnectionState { STATE_UNCONFIGURED, STATE_DISCONNECTED, STATE_CONNECTING, STATE_CONNECTED }
+public enum GPConnectionState { STATE_DISCONNECTED, STATE_CONNECTED }
 
 public class GooglePlayConnection : SA_Singleton<GooglePlayConnection>
 {
@@ -67,11 +67,8 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 
 public class AndroidGoogleAnalytics : SA_Singleton<AndroidGoogleAnalytics>
 {
-    public bool isTracking;
-
     public void StartTracking()
     {
-        isTracking = true;
         Debug.Log("AndroidGoogleAnalytics: tracking started");
     }
 }

@@ -10,7 +10,7 @@ namespace Parse
 {
     public class ParseException : Exception
     {
-        public ParseException(string message) : base(message) { }
+        internal ParseException(string message) : base(message) { }
     }
 
     public class ParseObject
@@ -23,7 +23,7 @@ namespace Parse
             ClassName = className;
         }
 
-        public string ClassName { get; private set; }
+        private string ClassName { get; set; }
         public string ObjectId { get; private set; }
         public DateTime? UpdatedAt { get; private set; }
 

@@ -3,13 +3,7 @@ namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
     {
-        public Color color { get; set; } = Color.white;
-
-        internal override void CopyFrom(Component src)
-        {
-            base.CopyFrom(src);
-            color = ((Graphic)src).color;
-        }
+        public Color color { set { } }
     }
 
     public class Text : Graphic
@@ -25,23 +19,11 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public Sprite sprite { get; set; }
-
-        internal override void CopyFrom(Component src)
-        {
-            base.CopyFrom(src);
-            sprite = ((Image)src).sprite;
-        }
+        public Sprite sprite { set { } }
     }
 
     public class InputField : Behaviour
     {
-        public string text { get; set; } = "";
-
-        internal override void CopyFrom(Component src)
-        {
-            base.CopyFrom(src);
-            text = ((InputField)src).text;
-        }
+        public string text { set { } }
     }
 }

@@ -10,14 +10,11 @@ namespace UnityEngine
         internal Transform parentTr;
         internal readonly List<Transform> children = new List<Transform>();
         Vector3 localPos, scale = Vector3.one;
-        Quaternion rot = Quaternion.identity;
 
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
         public Vector3 localScale { get { return scale; } set { scale = value; } }
-        public Quaternion localRotation { get { return rot; } set { rot = value; } }
-        public Quaternion rotation { get { return rot; } set { rot = value; } }
-        public Vector3 eulerAngles { get { return rot.eulerAngles; } set { rot = Quaternion.Euler(value.x, value.y, value.z); } }
-        public Vector3 lossyScale => parentTr is null ? scale : Mul(parentTr.lossyScale, scale);
+        public Quaternion rotation { set { } }
+        internal Vector3 lossyScale => parentTr is null ? scale : Mul(parentTr.lossyScale, scale);
 
         public Vector3 position
         {
@@ -27,7 +24,7 @@ namespace UnityEngine
 
         public Transform parent { get { return parentTr; } set { SetParent(value, true); } }
 
-        public Transform root
+        internal Transform root
         {
             get
             {
@@ -38,8 +35,6 @@ namespace UnityEngine
         }
 
         public int childCount => children.Count;
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -67,7 +62,7 @@ namespace UnityEngine
             return children[index];
         }
 
-        public Transform Find(string name)
+        public Transform FindChild(string name)
         {
             Transform t = this;
             foreach (string part in name.Split('/'))
@@ -78,14 +73,12 @@ namespace UnityEngine
             return t;
         }
 
-        public Transform FindChild(string name) => Find(name);
-
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         internal override void CopyFrom(Component src)
         {
             var s = (Transform)src;
-            localPos = s.localPos; scale = s.scale; rot = s.rot;
+            localPos = s.localPos; scale = s.scale;
         }
 
         static Vector3 Mul(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
@@ -93,57 +86,32 @@ namespace UnityEngine
         static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(D(a.x, b.x), D(a.y, b.y), D(a.z, b.z));
     }
 
-    public class RectTransform : Transform
-    {
-        public Vector2 sizeDelta { get; set; }
-
-        public Vector2 anchoredPosition
-        {
-            get { return localPosition; }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
-
-        internal override void CopyFrom(Component src)
-        {
-            base.CopyFrom(src);
-            if (src is RectTransform r) sizeDelta = r.sizeDelta;
-        }
-    }
+    public class RectTransform : Transform { }
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
-
-        internal override void CopyFrom(Component src)
-        {
-            base.CopyFrom(src);
-            isTrigger = ((Collider2D)src).isTrigger;
-        }
+        public bool isTrigger { set { } }
     }
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = Vector2.one;
-        public Vector2 offset { get; set; }
+        public Vector2 size { get; set; } = new Vector2(1f, 1f);
 
         internal override void CopyFrom(Component src)
         {
             base.CopyFrom(src);
-            var s = (BoxCollider2D)src;
-            size = s.size; offset = s.offset;
+            size = ((BoxCollider2D)src).size;
         }
     }
 
     public class Renderer : Component
     {
         Material mat;
-        public bool enabled { get; set; } = true;
-        public Material material { get { return mat ??= new Material(); } set { mat = value; } }
+        public Material material { get { return mat ??= new Material(); } }
 
         internal override void CopyFrom(Component src)
         {
             var s = (Renderer)src;
-            enabled = s.enabled;
             if (s.mat is not null) mat = s.mat.Copy();
         }
     }
@@ -167,9 +135,8 @@ namespace UnityEngine
 
         internal Material() { name = "Default-Material (Instance)"; }
 
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Color color { get { return colors.TryGetValue("_Color", out Color c) ? c : Color.white; } }
         public void SetColor(string propertyName, Color color) => colors[propertyName] = color;
-        public Color GetColor(string propertyName) => colors.TryGetValue(propertyName, out Color c) ? c : Color.white;
 
         internal Material Copy() => new Material { name = name, colors = new Dictionary<string, Color>(colors) };
     }
@@ -191,20 +158,15 @@ namespace UnityEngine
         Dictionary<string, object> values = new Dictionary<string, object>();
 
         public float speed { get; set; } = 1f;
-        internal string state;
 
         public void SetBool(string name, bool value) => values[name] = value;
         public bool GetBool(string name) => values.TryGetValue(name, out object v) && v is bool b && b;
-        public void SetTrigger(string name) => values[name] = true;
-        public void SetFloat(string name, float value) => values[name] = value;
-        public void SetInteger(string name, int value) => values[name] = value;
-        public void Play(string stateName) => state = stateName;
 
         internal override void CopyFrom(Component src)
         {
             base.CopyFrom(src);
             var s = (Animator)src;
-            speed = s.speed; state = s.state; values = new Dictionary<string, object>(s.values);
+            speed = s.speed; values = new Dictionary<string, object>(s.values);
         }
     }
 
@@ -212,9 +174,6 @@ namespace UnityEngine
     {
         internal AnimationState() { }
 
-        public string name { get; internal set; }
-        public float speed { get; set; } = 1f;
-        public float time { get; set; }
     }
 
     public class Animation : Behaviour
@@ -226,7 +185,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!states.TryGetValue(name, out AnimationState s)) states[name] = s = new AnimationState { name = name };
+                if (!states.TryGetValue(name, out AnimationState s)) states[name] = s = new AnimationState();
                 return s;
             }
         }
@@ -244,47 +203,28 @@ namespace UnityEngine
             base.CopyFrom(src);
             var s = (Animation)src;
             playing = s.playing;
-            foreach (var kv in s.states) states[kv.Key] = new AnimationState { name = kv.Key, speed = kv.Value.speed, time = kv.Value.time };
         }
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public Color startColor { get; set; } = Color.white;
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
-        public void Clear() { }
-
-        internal override void CopyFrom(Component src)
-        {
-            var s = (ParticleSystem)src;
-            isPlaying = s.isPlaying; startColor = s.startColor;
-        }
-    }
-
-    public class AudioClip : Object
-    {
-        internal AudioClip() { }
+        public Color startColor { set { } }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class AudioSource : Behaviour
     {
         public float volume { get; set; } = 1f;
-        public bool mute { get; set; }
-        public bool loop { get; set; }
-        public AudioClip clip { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Pause() => isPlaying = false;
-        public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip clip) { }
 
         internal override void CopyFrom(Component src)
         {
             base.CopyFrom(src);
             var s = (AudioSource)src;
-            volume = s.volume; mute = s.mute; loop = s.loop; clip = s.clip; isPlaying = s.isPlaying;
+            volume = s.volume; isPlaying = s.isPlaying;
         }
     }
 
@@ -321,12 +261,6 @@ namespace UnityEngine
             return new Vector3(p.x + (position.x - Screen.width / 2f) * K, p.y + (position.y - Screen.height / 2f) * K, position.z);
         }
 
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 p = transform.position;
-            return new Vector3((position.x - p.x) / K + Screen.width / 2f, (position.y - p.y) / K + Screen.height / 2f, position.z);
-        }
-
         internal override void CopyFrom(Component src)
         {
             base.CopyFrom(src);
@@ -346,7 +280,7 @@ namespace UnityEngine
     {
         internal Texture2D() : this(8, 8) { }
 
-        public Texture2D(int width, int height)
+        internal Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -358,11 +292,10 @@ namespace UnityEngine
         internal Sprite() { }
 
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite { texture = texture };
     }
 
     public class TextAsset : Object
@@ -396,18 +329,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        internal readonly Type type;
-        public RequireComponent(Type requiredComponent) { type = requiredComponent; }
-    }
-
     public class AndroidJavaObject
     {
         internal AndroidJavaObject() { }
-
-        public AndroidJavaObject(string className, params object[] args) { throw NotHere(); }
 
         internal static Exception NotHere() => new Exception("AndroidJavaObject is not supported on this platform");
 

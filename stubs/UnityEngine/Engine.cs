@@ -33,7 +33,7 @@ namespace UnityEngine
         internal static readonly List<Collider2D> colliders = new List<Collider2D>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Invocation> invokes = new List<Invocation>();
-        internal static readonly List<KeyValuePair<Object, double>> pendingDestroys = new List<KeyValuePair<Object, double>>();
+        internal static readonly List<Object> pendingDestroys = new List<Object>();
         internal static readonly List<AssetBundle> bundles = new List<AssetBundle>();
         internal static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
         internal static readonly List<WWW> downloads = new List<WWW>();
@@ -126,7 +126,7 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        internal static Object Clone(Object original, bool placed, Vector3 position, Quaternion rotation)
+        internal static Object Clone(Object original)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -145,7 +145,6 @@ namespace UnityEngine
                 root = CopyTree(src, null, map, pairs);
                 foreach (var p in pairs) CopyFields(p.Key, p.Value, map);
                 root.name = src.name + "(Clone)";
-                if (placed) { root.tr.localPosition = position; root.tr.rotation = rotation; }
             }
             finally { suspended--; }
             RefreshTree(root);
@@ -259,7 +258,6 @@ namespace UnityEngine
 
         internal static void LogException(Exception e)
         {
-            lock (Host.Logged) Host.Errors.Add(e);
             Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
         }
 
@@ -406,12 +404,11 @@ namespace UnityEngine
 
                 CheckTriggers();
 
-                for (int i = 0; i < pendingDestroys.Count; i++)
+                while (pendingDestroys.Count > 0)
                 {
-                    var p = pendingDestroys[i];
-                    if (time + Eps < p.Value) continue;
-                    pendingDestroys.RemoveAt(i--);
-                    DestroyNow(p.Key);
+                    Object o = pendingDestroys[0];
+                    pendingDestroys.RemoveAt(0);
+                    DestroyNow(o);
                 }
                 Compact();
 
@@ -478,8 +475,8 @@ namespace UnityEngine
         static void Box(BoxCollider2D c, out float x, out float y, out float ex, out float ey)
         {
             Vector3 p = c.transform.position, s = c.transform.lossyScale;
-            x = p.x + c.offset.x * s.x;
-            y = p.y + c.offset.y * s.y;
+            x = p.x;
+            y = p.y;
             ex = c.size.x * Math.Abs(s.x) / 2f;
             ey = c.size.y * Math.Abs(s.y) / 2f;
         }
@@ -528,20 +525,15 @@ namespace UnityEngine
     {
         public static float deltaTime => Engine.dt;
         public static float time => (float)Engine.time;
-        public static float realtimeSinceStartup => (float)Engine.time;
-        public static int frameCount => Engine.frame;
-        public static float timeScale { get; set; } = 1f;
+        public static float timeScale { get; } = 1f;
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319
+        Escape = 27, Alpha1 = 49, Alpha2, Alpha3, Alpha4, A = 97
     }
 
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
+    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
 
     public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
 
@@ -549,14 +541,11 @@ namespace UnityEngine
     {
         public static DeviceOrientation deviceOrientation { get; set; }
         public static bool GetKeyDown(KeyCode key) => Engine.keysNow.Contains(key);
-        public static bool GetMouseButtonDown(int button) => false;
     }
 
     public struct Resolution
     {
-        public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
     }
 
     public static class Screen
@@ -564,15 +553,14 @@ namespace UnityEngine
         public static int width { get; internal set; } = 1024;
         public static int height { get; internal set; } = 768;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { height = height };
     }
 
     public static class Application
     {
         public static string loadedLevelName => Engine.loadedLevel;
-        public static string bundleIdentifier { get; set; } = "com.company.product";
+        public static string bundleIdentifier { get; } = "com.company.product";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isEditor => false;
 
         public static bool CanStreamedLevelBeLoaded(string levelName) => Engine.CanLoad(levelName);
 
@@ -635,8 +623,6 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => (T)Placeholder(path, typeof(T));
 
-        public static Object Load(string path) => Placeholder(path, typeof(GameObject));
-
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true, progress = 1f };
 
         // The game's art is missing: every path loads as a blank asset of the asked type, named by the path.
@@ -651,19 +637,17 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
+    public sealed class WaitForFixedUpdate { }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
@@ -675,7 +659,7 @@ namespace UnityEngine
         internal Coroutine() { }
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         internal AsyncOperation() { }
 

@@ -11,8 +11,6 @@ namespace UnityEngine
         internal bool self = true, isPrefab, keep;
         string tagName = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, null) { }
 
         public GameObject(string name, params Type[] components)
@@ -39,7 +37,7 @@ namespace UnityEngine
             }
         }
 
-        public bool active { get { return self; } set { SetActive(value); } }
+        public bool active { set { SetActive(value); } }
         public string tag { get { return tagName; } set { tagName = value; } }
         public Collider2D collider2D => GetComponent<Collider2D>();
 
@@ -60,8 +58,6 @@ namespace UnityEngine
                 if (componentType == typeof(RectTransform) && !(tr is RectTransform)) Engine.MakeRect(this);
                 return tr;
             }
-            foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                if (rc.type != null && GetComponent(rc.type) is null) AddComponent(rc.type);
             Component c = Engine.Attach(this, componentType);
             if (c is MonoBehaviour mb) Engine.Refresh(mb);
             return c;
@@ -69,7 +65,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : Component => (T)GetComponent(typeof(T));
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component c in components)
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
@@ -84,19 +80,7 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>() where T : Component
-        {
-            if (!activeInHierarchy) return null;
-            T found = GetComponent<T>();
-            if (found is not null) return found;
-            foreach (Transform child in tr.children)
-                if ((found = child.gameObject.GetComponentInChildren<T>()) is not null) return found;
-            return null;
-        }
-
         public void SendMessage(string methodName) => Engine.SendMessage(this, methodName, null, false);
-
-        public void SendMessage(string methodName, object value) => Engine.SendMessage(this, methodName, value, true);
 
         public static GameObject Find(string name)
         {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 
 namespace UnityEngine
 {
@@ -12,7 +11,6 @@ namespace UnityEngine
     {
         public static float StepSeconds = 1f / 30f;
         public static readonly List<string> Logged = new List<string>();
-        public static readonly List<Exception> Errors = new List<Exception>();
         public static readonly List<string> OpenedUrls = new List<string>();
         public static bool QuitRequested;
 
@@ -97,11 +95,9 @@ namespace UnityEngine
             Engine.frame = 0;
             Engine.suspended = 0;
             StepSeconds = 1f / 30f;
-            Time.timeScale = 1f;
             SetScreen(1024, 768);
             Screen.orientation = ScreenOrientation.LandscapeLeft;
             Input.deviceOrientation = DeviceOrientation.Unknown;
-            Application.bundleIdentifier = "com.company.product";
             Application.targetFrameRate = -1;
             Physics2D.gravity = new Vector2(0f, -9.81f);
             QualitySettings.masterTextureLimit = 0;
@@ -109,7 +105,6 @@ namespace UnityEngine
             PlayerPrefs.Forget();
             Random.seed = 0;
             Logged.Clear();
-            Errors.Clear();
             OpenedUrls.Clear();
             QuitRequested = false;
         }
@@ -129,15 +124,13 @@ namespace UnityEngine
         sealed class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
         static Store store;
         static readonly JsonSerializerOptions options = new JsonSerializerOptions
         {
-            WriteIndented = true,
-            NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals
+            WriteIndented = true
         };
 
         static string FilePath
@@ -169,22 +162,14 @@ namespace UnityEngine
         static void Remove(string key)
         {
             Data.ints.Remove(key);
-            Data.floats.Remove(key);
             Data.strings.Remove(key);
         }
 
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Data.ints.TryGetValue(key, out int v) ? v : defaultValue;
         public static void SetInt(string key, int value) { Remove(key); Data.ints[key] = value; }
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => Data.floats.TryGetValue(key, out float v) ? v : defaultValue;
-        public static void SetFloat(string key, float value) { Remove(key); Data.floats[key] = value; }
-        public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Data.strings.TryGetValue(key, out string v) ? v : defaultValue;
         public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value ?? ""; }
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-        public static void DeleteKey(string key) => Remove(key);
-        public static void DeleteAll() => store = new Store();
 
         public static void Save()
         {

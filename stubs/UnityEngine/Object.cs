@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine (not the real engine; no rendering/audio/physics): Object, Component, Behaviour, MonoBehaviour.
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Reflection;
 
 namespace UnityEngine
@@ -38,12 +36,10 @@ namespace UnityEngine
 
         public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-
-        public static void Destroy(Object obj, float t)
+        public static void Destroy(Object obj)
         {
             if (IsNull(obj)) return;
-            Engine.pendingDestroys.Add(new KeyValuePair<Object, double>(obj, Engine.time + t));
+            Engine.pendingDestroys.Add(obj);
         }
 
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
@@ -57,9 +53,7 @@ namespace UnityEngine
 
         internal Object ShallowCopy() => (Object)MemberwiseClone();
 
-        public static Object Instantiate(Object original) => Engine.Clone(original, false, Vector3.zero, Quaternion.identity);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, true, position, rotation);
+        public static Object Instantiate(Object original) => Engine.Clone(original);
     }
 
     public class Component : Object
@@ -74,16 +68,13 @@ namespace UnityEngine
 
         public GameObject gameObject => owner;
         public Transform transform => owner?.transform;
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
-        public bool active { get { return owner.active; } set { owner.active = value; } }
+        public string tag { set { owner.tag = value; } }
+        public bool active { set { owner.active = value; } }
         public Animation animation => GetComponent<Animation>();
         public Collider2D collider2D => GetComponent<Collider2D>();
 
         public T GetComponent<T>() where T : Component => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-        public T GetComponentInChildren<T>() where T : Component => owner.GetComponentInChildren<T>();
-        public void SendMessage(string methodName) => owner.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
+        public void SendMessage(string methodName, object value) => Engine.SendMessage(owner, methodName, value, true);
 
         // Copies the engine-held state of src (same type) into this component; user fields are copied by Engine.Clone.
         internal virtual void CopyFrom(Component src) { }
@@ -125,10 +116,6 @@ namespace UnityEngine
             }
             Engine.invokes.Add(new Engine.Invocation { target = this, method = m, due = Engine.time + time });
         }
-
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => ReferenceEquals(i.target, this));
-
-        public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => ReferenceEquals(i.target, this) && i.method.Name == methodName);
 
         public static void print(object message) => Debug.Log(message);
     }

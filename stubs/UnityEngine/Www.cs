@@ -30,11 +30,11 @@ namespace UnityEngine
             Engine.downloads.Add(this);
         }
 
-        public string url { get; private set; }
+        readonly string url;
         public bool isDone => done;
         public float progress => done ? 1f : total > 0 ? (float)Interlocked.Read(ref received) / total : 0f;
         public string error => done ? failure : null;
-        public byte[] bytes => done ? data ?? new byte[0] : new byte[0];
+        byte[] bytes => done ? data ?? new byte[0] : new byte[0];
         public string text => done && data != null ? new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF') : "";
 
         public Texture2D texture
