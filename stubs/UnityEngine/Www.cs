@@ -44,11 +44,11 @@ namespace UnityEngine
             if (done && failure == null && cacheVersion >= 0) Caching.Record(url, cacheVersion);
         }
 
-        public string url { get; private set; }
+        readonly string url;
         public bool isDone => done;
         public float progress => done ? 1f : shownProgress;
         public string error => done ? failure : null;
-        public byte[] bytes => done ? data ?? new byte[0] : new byte[0];
+        byte[] bytes => done ? data ?? new byte[0] : new byte[0];
         public string text => done && data != null ? new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF') : "";
 
         public Texture2D texture
