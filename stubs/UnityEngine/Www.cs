@@ -137,17 +137,17 @@ namespace UnityEngine
 
         internal static void Record(string url, int version)
         {
-            lock (cached) cached.Add(version + " " + url);
+            cached.Add(version + " " + url);
         }
 
         public static bool IsVersionCached(string url, int version)
         {
-            lock (cached) return cached.Contains(version + " " + url);
+            return cached.Contains(version + " " + url);
         }
 
         public static bool CleanCache()
         {
-            lock (cached) cached.Clear();
+            cached.Clear();
             return true;
         }
     }
