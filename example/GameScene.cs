@@ -411,6 +411,8 @@ public static class GameScene
 		tutorial.altPause = altPause;
 		tutorial.skipTutorial = Make("SkipTutorial", cutScene, false);
 		tutorial.skipTutorialText = Label("SkipTutorialText", tutorial.skipTutorial, "Skip tutorial");
+		// Clear until the skip is offered, when it fades in.
+		tutorial.skipTutorialText.color = new Color(1, 1, 1, 0);
 		tutorial.DistanceLabelObject = Make("TutorialDistance", cutScene, false);
 		tutorial.DistanceLabelText = Label("TutorialDistanceText", tutorial.DistanceLabelObject);
 		GameObject tutorialItems = Host.NewPrefab("TutorialItems");

@@ -148,6 +148,61 @@ public class OnlineTests
 		}
 	}
 
+	[Theory]
+	[InlineData("SetActiveGlobal")]
+	[InlineData("SetActiveLocal")]
+	public void OnlineTabsWhoseCountsFailSayNoNetworkAndStayFree(string tab)
+	{
+		using (LocalServer server = new LocalServer())
+		using (Play play = Player(500, new[] { User("tmp1", 500), User("ann", 900) }, Network(server)))
+		{
+			Assert.True(Play.Wait(() => TestNetworckConnetion.isConnected));
+			play.Do("wait 1\nsend Game OnRankingWindow\nwait 1");
+			// The server breaks down: every query fails.
+			File.WriteAllText(Path.Combine(play.Folder, "parse.json"), "down");
+			ParseStore.Reset();
+			play.Do("send RankingWindow " + tab);
+			Assert.True(Play.Wait(() => Play.Shown("NoNetwork")));
+			play.Do("send RankingWindow SetActiveFriends\nwait 1");
+			Assert.Equal("Player 500 m *", Row(1));
+		}
+	}
+
+	[Fact]
+	public void LeaderboardPagesComeOnceAllTheirPicturesAreDone()
+	{
+		string[] users = { User("tmp1", 500), User("ann", 900, "xx", ",\"facebookId\":1001"),
+			User("bob", 300, "xx", ",\"facebookId\":1002"), User("cid", 700, "xx", ",\"facebookId\":1003") };
+		using (Play play = Player(500, users))
+		{
+			List<UserRank> friends = null;
+			LeaderBoardManager.Instance.GetFriendsUsers(0, new List<long> { 1001, 1002 }, -1, false, (list, page) => friends = list);
+			Assert.True(Play.Wait(() => friends != null));
+			Assert.Equal(new[] { "ann", "tmp1", "bob" }, friends.Select(r => r.Name));
+		}
+		using (Play play = Player(500, new[] { User("tmp1", 500) }))
+		{
+			List<UserRank> global = null;
+			LeaderBoardManager.Instance.GetGlobalUsers(0, 1, -1, false, (list, page) => global = list);
+			Assert.True(Play.Wait(() => global != null));
+			Assert.Equal("tmp1", global.Single().Name);
+		}
+	}
+
+	[Fact]
+	public void RanksAroundATopPlayerStartAtTheTop()
+	{
+		using (Play play = Player(500, new[] { User("tmp1", 500), User("ann", 900) }))
+		{
+			List<UserRank> ranks = null;
+			LeaderBoardManager.ResponseCode code = LeaderBoardManager.ResponseCode.Fail;
+			LeaderBoardManager.Instance.GetGlobalUserRanks((list, c) => { ranks = list; code = c; });
+			Assert.True(Play.Wait(() => ranks != null));
+			Assert.Equal(LeaderBoardManager.ResponseCode.Success, code);
+			Assert.Equal(new[] { "ann", "tmp1" }, ranks.Where(r => r.Name != "Me").Select(r => r.Name));
+		}
+	}
+
 	[Fact]
 	public void FacebookLoginShowsFriendsByScoreAndLinksTheServerUserUntilLogout()
 	{

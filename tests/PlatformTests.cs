@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -23,27 +24,39 @@ public class PlatformTests
 			// A PNG's signature and header: 200 x 120.
 			server.Files["/ad.png"] = new byte[] { 0x89, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 200, 0, 0, 0, 120 };
 			server.Files["/actualtime.cgi"] = Encoding.ASCII.GetBytes("<timestamp time=\"1700000000000000\"/>");
-			using (Play play = OnlineTests.Player(0, new string[0], "UNITY_WWW_REDIRECT=https://api.adserver.example/=" + server.Url
-				+ ",http://img.example/=" + server.Url + ",http://nist.time.gov/=" + server.Url + "," + OnlineTests.Refused))
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("fr-CA");
+			CultureInfo.CurrentCulture.ClearCachedData();
+			try
 			{
-				string shared = null, wall = null;
-				PluginsManager.OnShare += text => shared = text;
-				ZenrefenHolder.OnZenrefenClick += url => wall = url;
-				play.Do("send DailyRewards Share\nwait 35");
-				Assert.Equal("I recieved 3 coins", shared);
-				// Asked at 1, 11, 21 and 31 s; the last request reaches the server on its own thread.
-				Assert.True(SpinWait.SpinUntil(() => server.Count(campaigns) == 4, 10000));
-				Assert.Equal(1, server.Count("/syrevex/tracking/add"));
+				using (Play play = OnlineTests.Player(0, new string[0], "UNITY_WWW_REDIRECT=https://api.adserver.example/=" + server.Url
+					+ ",http://img.example/=" + server.Url + ",http://nist.time.gov/=" + server.Url + "," + OnlineTests.Refused))
+				{
+					string shared = null, wall = null;
+					PluginsManager.OnShare += text => shared = text;
+					ZenrefenHolder.OnZenrefenClick += url => wall = url;
+					play.Do("send DailyRewards Share\nwait 35");
+					Assert.Equal("I recieved 3 coins", shared);
+					// Asked at 1, 11, 21 and 31 s; the last request reaches the server on its own thread.
+					Assert.True(SpinWait.SpinUntil(() => server.Count(campaigns) == 4, 10000));
+					Assert.Equal(1, server.Count("/syrevex/tracking/add"));
+					Assert.Contains("&lang=fr&country=CA&", server.Requests.Last(r => r.StartsWith(campaigns)));
 
-				play.Do("send Game playGame\nwait 1\nsend Game onPauseTap\nshow PauseWindow");
-				Assert.True(Play.Wait(() => Play.Get<SpriteRenderer>("AdIcon").sprite?.texture.height == 120));
-				play.Do("send AdIcon OnZenreFenClick");
-				Assert.StartsWith("https://web.adserver.example/wall?a=YOUR_APP_ID&k=YOUR_APP_KEY&advuid=", wall);
+					play.Do("send Game playGame\nwait 1\nsend Game onPauseTap\nshow PauseWindow");
+					Assert.True(Play.Wait(() => Play.Get<SpriteRenderer>("AdIcon").sprite?.texture.height == 120));
+					play.Do("send AdIcon OnZenreFenClick");
+					Assert.StartsWith("https://web.adserver.example/wall?a=YOUR_APP_ID&k=YOUR_APP_KEY&advuid=", wall);
 
-				play.Do("send Game onUnPause\nhide PauseWindow\nsend Game RestartAll");
-				Assert.False(Play.Find("AdIcon").activeSelf);
-				PluginsManager.instant.ShowSmallAD(true);
-				Assert.True(Play.Find("AdIcon").activeSelf);
+					play.Do("send Game onUnPause\nhide PauseWindow\nsend Game RestartAll");
+					Assert.False(Play.Find("AdIcon").activeSelf);
+					PluginsManager.instant.ShowSmallAD(true);
+					Assert.True(Play.Find("AdIcon").activeSelf);
+				}
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+				culture.ClearCachedData();
 			}
 		}
 	}

@@ -233,7 +233,7 @@ public sealed class LocalServer : IDisposable
 				HttpListenerContext context = listener.GetContext();
 				string path = context.Request.Url.AbsolutePath;
 				lock (Requests)
-					Requests.Add(path);
+					Requests.Add(context.Request.Url.PathAndQuery);
 				byte[] body = null;
 				context.Response.StatusCode = Fail ? 503 : Files.TryGetValue(path, out body) ? 200 : 404;
 				if (!Fail && body != null)
@@ -255,7 +255,7 @@ public sealed class LocalServer : IDisposable
 	public int Count(string path)
 	{
 		lock (Requests)
-			return Requests.Count(p => p == path);
+			return Requests.Count(p => p.Split('?')[0] == path);
 	}
 
 	public void Dispose()

@@ -414,6 +414,7 @@ public class RunTests
 			play.Do("wait 1\nsend Game playGame\nwait 1");
 			Assert.Equal(2, cutSceneController.main.step);
 			Assert.Contains("Avoid obstacles !", play.Do("screen"));
+			Assert.True(Play.Until(() => Play.Get<TextMesh>("SkipTutorialText").color.a >= 0.99f, 3));
 			play.Do("send CutScene Finish\nwait 0.1");
 			Assert.Equal(1, Game.instance.TutorialCompleted);
 			Assert.True(Play.Shown("TutorialCompletedWindow"));
@@ -433,6 +434,16 @@ public class RunTests
 			play.Do("wait 90");
 			Assert.Equal(9, Logic.life);
 			Assert.Equal(9, PlayerPrefs.GetInt("lives_count"));
+			// The same when the lives meter starts before the lives manager.
+			Lives(6, 450);
+			play.Fresh();
+			Host.RegisterLevel(GameScene.LEVEL, () => { GameScene.Build(); Play.Get<LivesManager>("LivesManager").enabled = false; });
+			Host.LoadLevelNow(GameScene.LEVEL);
+			Host.Step();
+			Play.Get<LivesManager>("LivesManager").enabled = true;
+			play.Do("wait 0.1");
+			Assert.Equal(8, Logic.life);
+			Assert.Equal("1:29", Play.Get<TextMesh>("LivesTimerMenu").text);
 		}
 	}
 

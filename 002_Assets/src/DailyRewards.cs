@@ -198,7 +198,7 @@ public class DailyRewards : MonoBehaviour
 				}
 				// Maps the height to a sine phase in -1..1 so Update continues from where the
 				// island was placed.
-				islandPositions[i] = (islands[i].transform.localPosition.y - bottomIslandBorder - islandDelta)/ islandDelta;
+				islandPositions[i] = Mathf.Asin((islands[i].transform.localPosition.y - bottomIslandBorder - islandDelta)/ islandDelta) * 2 / Mathf.PI;
 					
 				if(UnityEngine.Random.Range(0, 2) == 0)
 					orientations[i] = true;
@@ -246,7 +246,7 @@ public class DailyRewards : MonoBehaviour
 			if(tapTitle.transform.localScale.x > 0)
 			{
 				// Snaps to zero so the shrinking title never gets a negative scale.
-				if(tapTitle.transform.localScale.x < Time.deltaTime)
+				if(tapTitle.transform.localScale.x < Time.deltaTime*1.8f)
 					tapTitle.transform.localScale = new Vector3(0, 0, 1);
 				else
 					tapTitle.transform.localScale = new Vector3(tapTitle.transform.localScale.x - Time.deltaTime*1.8f, tapTitle.transform.localScale.y - Time.deltaTime*1.8f, 1);
@@ -354,7 +354,7 @@ public class DailyRewards : MonoBehaviour
 		
 		while(fade.color.a > 0)
 		{
-			if(fade.color.a - Time.deltaTime < 0)
+			if(fade.color.a - Time.deltaTime * 5 < 0)
 				fade.color = new Color(0, 0, 0, 0);
 			else
 				fade.color = new Color(0, 0, 0, fade.color.a - Time.deltaTime * 5);

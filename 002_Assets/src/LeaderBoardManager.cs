@@ -67,6 +67,7 @@ public class LeaderBoardManager : MonoBehaviour
 
 	void Update()
 	{
+		lock (queue)
 		if (queue.Count > 0)
 		{
 			var job = queue.Dequeue();
@@ -378,7 +379,7 @@ public class LeaderBoardManager : MonoBehaviour
 			{
 				int lastFirend = Math.Min(friendsID.Count, lastFriendsRank + 1);
 				Debug.Log("new start: " + lastFirend + "  count: " + friendsID.Count);
-				InternalGetFriendsUsers(start, showMe, friendsID, action);
+				InternalGetFriendsUsers(lastFirend, showMe, friendsID, action);
 			}
 		}
 	}
@@ -487,7 +488,7 @@ public class LeaderBoardManager : MonoBehaviour
 
 						ranks.Last().isLast = true;
 						_friendsUsersCache = ranks;
-						tabState = TabState.GLOBAL;
+						tabState = TabState.FRIENDS;
 						lastAction = () =>
 						{
 							GetFriendsUsers(start, friendsID, nextPage, showMe, action);
@@ -517,7 +518,7 @@ public class LeaderBoardManager : MonoBehaviour
 			myRank.isMe = true;
 			myRank.isLast = true;
 			_friendsUsersCache.Add(myRank);
-			tabState = TabState.GLOBAL;
+			tabState = TabState.FRIENDS;
 			lastAction = () =>
 			{
 				GetFriendsUsers(start, friendsID, 0, showMe, action);
@@ -539,7 +540,7 @@ public class LeaderBoardManager : MonoBehaviour
 			{
 				UpdateRanksCacheWithLocalMe(ref list);
 			}
-			AddToGetResults(list, LeaderBoardManager.ResponseCode.Success, getItemsCallback);
+			AddToGetResults(list, code, getItemsCallback);
 		});
 	}
 
@@ -738,7 +739,8 @@ public class LeaderBoardManager : MonoBehaviour
 				else
 				{
 					var tPWhole = System.DateTime.Now;
-					var milis = (tPWhole - time).Milliseconds;
+					var milis = (int)(tPWhole - time).TotalMilliseconds;
+					lock (queue)
 					queue.Enqueue(() =>
 					{
 						loadingProgress.text = "1";
@@ -1067,10 +1069,10 @@ public class LeaderBoardManager : MonoBehaviour
 				SaveManager.UserAvatar = ur.Image;
 			}
 
-			if (imgDone == maxPics - 1)
+			if (imgDone == maxPics)
 			{
 				timePicProgress.text = "1";
-				timePicInterval.text = (DateTime.Now - timePic).Milliseconds.ToString();
+				timePicInterval.text = ((int)(DateTime.Now - timePic).TotalMilliseconds).ToString();
 				Debug.Log("calling lastAction");
 				lastAction();
 				yield break;
@@ -1078,10 +1080,10 @@ public class LeaderBoardManager : MonoBehaviour
 		}
 		else
 		{			
-			if (imgDone == maxPics - 1)
+			if (imgDone == maxPics)
 			{
 				timePicProgress.text = "1";
-				timePicInterval.text = (DateTime.Now - timePic).Milliseconds.ToString();
+				timePicInterval.text = ((int)(DateTime.Now - timePic).TotalMilliseconds).ToString();
 				Debug.Log("calling lastAction");
 				lastAction();
 			}
@@ -1108,8 +1110,13 @@ public class LeaderBoardManager : MonoBehaviour
 		ParseQuery<ParseUser> queryUsersCached = ParseUser.Query.WhereGreaterThanOrEqualTo("score", storageScore);
 		queryUsersCached.CountAsync().ContinueWith(t =>
 		{
+			if (t.IsFaulted || t.IsCanceled)
+			{
+				AddToGetResults(response, ResponseCode.Fail, getItemsCallback);
+				return;
+			}
 			int myRankPos = t.Result + 1;
-			GetGlobalUserRanks(myRankPos - 100, myRankPos + 100, getItemsCallback);
+			GetGlobalUserRanks(Math.Max(0, myRankPos - 100), myRankPos + 100, getItemsCallback);
 		});
 	}
 
@@ -1121,7 +1128,7 @@ public class LeaderBoardManager : MonoBehaviour
 				{
 					UpdateRanksCacheWithLocalMe(ref list);
 				}
-				AddToGetResults(list.ToList(), LeaderBoardManager.ResponseCode.Success, getItemsCallback);
+				AddToGetResults(list.ToList(), code, getItemsCallback);
 			}, country);
 	}
 

@@ -4,7 +4,7 @@ public class LivesManager : MonoBehaviour {
 	
 	public static LivesManager main;
 	// Use this for initialization
-	void Start () 
+	void Awake () 
 	{
 		print("LivesManager object : " + this.name);
 		main = this;

@@ -83,6 +83,7 @@ public class PlayDirector : MonoBehaviour
 
     teleportAfter = -1;
     ripGenerated = false;
+    batteryOn800 = false;
   }
 
   public void CleanContainersForTeleport()
@@ -291,7 +292,7 @@ public class PlayDirector : MonoBehaviour
     }
 
     // Skin 6 gets no timed batteries. Both it and an already-used timed battery fall back to a
-    // single battery between distances 800 and 900, once per session through batteryOn800.
+    // single battery between distances 800 and 900, once per run through batteryOn800.
     if (ShopManager.main.choosenSkin != 6 && !batteryGenerated)
     {
       if (UnityEngine.Random.Range(0, 2) == 1 && item == null)
@@ -656,12 +657,12 @@ public class PlayDirector : MonoBehaviour
         if (Achivments.main.currentLevel == 0)
         {
           int probability = UnityEngine.Random.Range(0, 6);
-          if ((probability == 0) && (Logic.main._currentSpeed < 100))
+          if ((probability == 0) && (Logic.main._currentSpeed < 100) && item.name != "rip")
           {
             Destroy(item);
-            // At level 0 and speed under 100, about one field in six returns here. The remaining
-            // slots of that field stay empty, not just this one.
-            return;
+            // At level 0 and speed under 100, about one slot in six is left empty. The rip marker
+            // is never dropped here, as it is placed once per run.
+            continue;
           }
         }
 

@@ -29,6 +29,7 @@ public class RankingWindow : MonoBehaviour {
 	private bool gettingFriends = false;
 	public static bool loginProcess;
 	private volatile bool updatedWithFB;
+	private volatile bool countFailed;
 	private static int rankingType;
 	LeaderBoardManager leaderBoardManager;
 
@@ -62,8 +63,10 @@ public class RankingWindow : MonoBehaviour {
 		CheckNewUsers ();
 
 
-		if (Input.GetKeyDown (KeyCode.A))
+		if (Input.GetKeyDown (KeyCode.A) && !creatingScrollList && !gettingFriends && !loginProcess) {
+			creatingScrollList = true;
 			StartCoroutine (CreateScrollList ());
+		}
 
 		if (updatedWithFB && !creatingScrollList && !gettingFriends && !loginProcess) {
 			updatedWithFB = false;
@@ -108,6 +111,7 @@ public class RankingWindow : MonoBehaviour {
 
 		usersCount = -1;
 		userPlace = -1;
+		countFailed = false;
 		if (rankingType == 0) {
 			if (!FBManager.IsLoggedIn) {
 				usersCount = 1;
@@ -180,9 +184,14 @@ public class RankingWindow : MonoBehaviour {
 			GetUserCount ();
 			GetUserPlace ();
 			// Both values come from chained Parse count queries. The coroutine polls until each
-			// has left its -1 starting value.
-			while(userPlace == -1 || usersCount == -1)
+			// has left its -1 starting value, or a query has failed.
+			while((userPlace == -1 || usersCount == -1) && !countFailed)
 				yield return null;
+			if (countFailed) {
+				creatingScrollList = false;
+				networkText.SetActive (true);
+				yield break;
+			}
 
 			// The content is scrolled so the player's row is in view from the start. Rows sit at y
 			// = -place * userHeight, so place 12 needs an offset of 960.
@@ -214,8 +223,13 @@ public class RankingWindow : MonoBehaviour {
 			}
 			GetUserCount ();
 			GetUserPlace ();
-			while(userPlace == -1 || usersCount == -1)
+			while((userPlace == -1 || usersCount == -1) && !countFailed)
 				yield return null;
+			if (countFailed) {
+				creatingScrollList = false;
+				networkText.SetActive (true);
+				yield break;
+			}
 
 			localScrollListContent.GetComponent<RectTransform> ().localPosition = new Vector3 (0, userPlace * userHeight, 0);
 			topUserPlace = userPlace + 1;
@@ -701,7 +715,10 @@ public class RankingWindow : MonoBehaviour {
 				query1.CountAsync ().ContinueWith (t1 => {
 					// The total combines users that have a score with unlinked temp records that
 					// have a score, matching the two sources that the place query counts.
-					usersCount = t.Result + t1.Result;
+					if (t.IsFaulted || t.IsCanceled || t1.IsFaulted || t1.IsCanceled)
+						countFailed = true;
+					else
+						usersCount = t.Result + t1.Result;
 				});
 			});
 		}
@@ -710,7 +727,10 @@ public class RankingWindow : MonoBehaviour {
 			query.CountAsync ().ContinueWith (t => {
 				ParseQuery<ParseObject> query1 = ParseObject.GetQuery ("TempUserInfo").WhereExists ("score").WhereEqualTo ("fbLogged", false).WhereEqualTo ("country", SaveManager.Instance.Country);
 				query1.CountAsync ().ContinueWith (t1 => {
-					usersCount = t.Result + t1.Result;
+					if (t.IsFaulted || t.IsCanceled || t1.IsFaulted || t1.IsCanceled)
+						countFailed = true;
+					else
+						usersCount = t.Result + t1.Result;
 				});
 			});
 		}
@@ -732,6 +752,8 @@ public class RankingWindow : MonoBehaviour {
 					// error
 					foreach (var e in t.Exception.InnerExceptions)
 						Debug.LogError ("GetUserPlace error: " + e.Message);
+					countFailed = true;
+					return;
 				}
 				ParseQuery<ParseObject> query1 = ParseObject.GetQuery("TempUserInfo").WhereGreaterThan("score", Logic._bestDistance).WhereEqualTo("fbLogged", false);
 				query1.CountAsync().ContinueWith(t1 => {
@@ -739,6 +761,8 @@ public class RankingWindow : MonoBehaviour {
 						// error
 						foreach (var e in t1.Exception.InnerExceptions)
 							Debug.LogError ("SaveParseFB error: " + e.Message);
+						countFailed = true;
+						return;
 					}
 					int item1 = t.Result;
 					int item2 = t1.Result;
@@ -755,7 +779,10 @@ public class RankingWindow : MonoBehaviour {
 			query.CountAsync ().ContinueWith (t => {
 				ParseQuery<ParseObject> query1 = ParseObject.GetQuery("TempUserInfo").WhereGreaterThan("score", Logic._bestDistance).WhereEqualTo("fbLogged", false).WhereEqualTo("country", SaveManager.Instance.Country);
 				query1.CountAsync().ContinueWith(t1 => {
-					userPlace = t.Result + t1.Result;
+					if (t.IsFaulted || t.IsCanceled || t1.IsFaulted || t1.IsCanceled)
+						countFailed = true;
+					else
+						userPlace = t.Result + t1.Result;
 				});
 			});
 		}

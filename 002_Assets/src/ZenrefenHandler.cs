@@ -5,8 +5,8 @@ using System.Collections.Generic;
 public class ZenrefenHandler : MonoBehaviour{
 	SyreVex.UnitySDK.ResponseZenreFenData lastResponse;
 	/// <summary>
-	/// Shared by all instances. Entries are added once and never removed, so Show can still reach
-	/// handlers that it has made inactive.
+	/// Shared by all instances. Entries are removed only when their handler is destroyed, so Show
+	/// can still reach handlers that it has made inactive.
 	/// </summary>
 	private static List<ZenrefenHandler> arr = new List<ZenrefenHandler>(); 
 	
@@ -17,6 +17,11 @@ public class ZenrefenHandler : MonoBehaviour{
 	{
 	arr.Add(this);
 	}
+	}
+	
+	void OnDestroy()
+	{
+	arr.Remove(this);
 	}
 	
 	internal static void Show(bool show)

@@ -69,8 +69,8 @@ public class cutSceneController : MonoBehaviour {
 			if (!Game.instance.isPaused) {
 				skipTutorialText.color = textColor;
 			}
-			if (inputTextTutorial.color.a > 0) {
-				Invoke("FadeDownText",fadeDelay);
+			if (skipTutorialText.color.a > 0) {
+				Invoke("FadeDownSkipText",fadeDelay);
 			} else {
 				skipTutorial.SetActive (false);
 			}
@@ -84,8 +84,8 @@ public class cutSceneController : MonoBehaviour {
 			if (!Game.instance.isPaused) {
 				skipTutorialText.color = textColor;
 			}
-			if (inputTextTutorial.color.a < 1)
-				Invoke("FadeUPText",fadeDelay);
+			if (skipTutorialText.color.a < 1)
+				Invoke("FadeUPSkipText",fadeDelay);
 		}
 	}
 

@@ -1,5 +1,6 @@
 // Stand-in for the Parse Unity SDK's queries (not the real SDK): ParseQuery<T> and ParseQueryExtensions.Or,
-// evaluated for real over ParseStore's objects of the query's class. Each method returns a new query.
+// evaluated for real over ParseStore's objects of the query's class, as the server does (a negative skip fails).
+// Each method returns a new query.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -96,6 +97,8 @@ namespace Parse
 
         internal List<T> Find()
         {
+            if (skip < 0)
+                throw new ParseException("bad skip " + skip + ": the server takes no negative skip");
             lock (ParseStore.Sync)
             {
                 IEnumerable<StoredObject> found = ParseStore.Objects(className).Where(Matches);

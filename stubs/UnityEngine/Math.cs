@@ -10,6 +10,7 @@ namespace UnityEngine
 
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int value) => Math.Abs(value);
+        public static float Asin(float f) => (float)Math.Asin(f);
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         internal static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
         public static float Log(float f, float p) => (float)Math.Log(f, p);

@@ -27,6 +27,8 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, -1) { }
 
+        public static string EscapeURL(string s) => Uri.EscapeDataString(s);
+
         WWW(string url, int cacheVersion)
         {
             this.url = url;

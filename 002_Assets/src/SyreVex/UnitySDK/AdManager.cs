@@ -92,10 +92,10 @@ namespace SyreVex.UnitySDK
                      APP_ID,
                     APP_KEY,
                     advertisingId,
-                    userAgent,
+                    WWW.EscapeURL(userAgent),
                       "200x200",
-                     CultureInfo.CurrentCulture.TextInfo.CultureName,
-                     CultureInfo.CurrentCulture.TwoLetterISOLanguageName
+                     CultureInfo.CurrentCulture.TwoLetterISOLanguageName,
+                     RegionInfo.CurrentRegion.TwoLetterISORegionName
                      );
                     // Each successful response replaces lastResponse. A failed request keeps the
                     // previous one.
@@ -108,7 +108,7 @@ namespace SyreVex.UnitySDK
         IEnumerator WaitInfo()
         {
             // This waits only while both values are empty, so it ends once either is set. A failed
-            // lookup also ends it, because the catch blocks store the exception message.
+            // user agent lookup also ends it, because its catch block stores the exception message.
             while (advertisingId == string.Empty && userAgent == string.Empty)
             {
                 yield return new WaitForSeconds(0.5f);
@@ -119,7 +119,7 @@ namespace SyreVex.UnitySDK
                      advertisingId,
                     APP_ID,
                     APP_KEY,
-                     userAgent
+                     WWW.EscapeURL(userAgent)
                     );
 
             StartCoroutine(Request(url, OnResult));
@@ -154,8 +154,8 @@ namespace SyreVex.UnitySDK
             catch (Exception e)
             {
                 Debug.LogError("Exception" + e.Message);
-                // Storing the message makes the field non-empty, which lets WaitInfo stop waiting.
-                advertisingId = e.Message;
+                // As when ad tracking is limited, every request then sends an empty advuid.
+                advertisingId = string.Empty;
             }
         }
 
