@@ -101,7 +101,7 @@ public class Game : MonoBehaviour {
     void Start() {
         // One-time refill. The "lives_gave" flag is saved right away, so later launches skip this
         // even if lives are below 9.
-        if (LifesMeter.main.livesCount < 9 && SPlayerPrefs.GetInt("lives_gave", 0) == 0) {
+        if (LifesMeter.main.livesCount < LifesMeter.MAX_COUNT && SPlayerPrefs.GetInt("lives_gave", 0) == 0) {
             LifesMeter.main.AddFullHeart();
             SPlayerPrefs.SetInt("lives_gave", 1);
             SPlayerPrefs.Save();
@@ -144,7 +144,7 @@ public class Game : MonoBehaviour {
         // go through RestartAll.
         start = true;
 
-        if (Logic.life < 9)
+        if (Logic.life < LifesMeter.MAX_COUNT)
             UIManager.instant.livesCounter.SetActive(true);
         
 
@@ -251,28 +251,28 @@ public class Game : MonoBehaviour {
     void MakeCharacter(bool fromOutside = false)
     {
         
-        if (ShopManager.main.choosenSkin == 0)
+        if (ShopManager.main.choosenSkin == (int)SkinsManager.Skins.standard)
             character = Instantiate(_characterPrefab) as GameObject;
         else
-        if (ShopManager.main.choosenSkin == 1)
+        if (ShopManager.main.choosenSkin == (int)SkinsManager.Skins.ammon)
             character = Instantiate(_characterAmmonPrefab) as GameObject;
         else
-        if (ShopManager.main.choosenSkin == 2)
+        if (ShopManager.main.choosenSkin == (int)SkinsManager.Skins.furer)
             character = Instantiate(_characterFurerPrefab) as GameObject;
         else
-        if (ShopManager.main.choosenSkin == 3)
+        if (ShopManager.main.choosenSkin == (int)SkinsManager.Skins.groovy)
             character = Instantiate(_characterGroovyPrefab) as GameObject;
         else
-        if (ShopManager.main.choosenSkin == 4)
+        if (ShopManager.main.choosenSkin == (int)SkinsManager.Skins.speedy)
             character = Instantiate(_characterSpeedyPrefab) as GameObject;
         else
-        if (ShopManager.main.choosenSkin == 5)
+        if (ShopManager.main.choosenSkin == (int)SkinsManager.Skins.sigmund)
             character = Instantiate(_characterSigmundPrefab) as GameObject;
         else
-        if (ShopManager.main.choosenSkin == 6)
+        if (ShopManager.main.choosenSkin == (int)SkinsManager.Skins.space)
             character = Instantiate(_characterSpacePrefab) as GameObject;
         else
-        if (ShopManager.main.choosenSkin == 7)
+        if (ShopManager.main.choosenSkin == (int)SkinsManager.Skins.funny)
             character = Instantiate(_characterFunnyPrefab) as GameObject;
 
         character.transform.parent = transform;
@@ -558,9 +558,9 @@ public class Game : MonoBehaviour {
 
 
     public void MinusLife() {
-        // Skin 3 never loses a life. There is no lower bound here; RestartCoroutine sends zero or
-        // fewer lives to the main menu.
-        if (ShopManager.main.choosenSkin == 3)
+        // The groovy skin never loses a life. There is no lower bound here; RestartCoroutine sends
+        // zero or fewer lives to the main menu.
+        if (ShopManager.main.choosenSkin == (int)SkinsManager.Skins.groovy)
             return;
         
         
@@ -681,7 +681,7 @@ public class Game : MonoBehaviour {
         // A dead runner with no lives goes back to the main menu without a fade.
         if (characterIsDied)
         {
-            if (Logic.life < 9)
+            if (Logic.life < LifesMeter.MAX_COUNT)
                 UIManager.instant.livesCounter.SetActive(true);
 
             if (Logic.life <= 0)
@@ -781,11 +781,11 @@ public class Game : MonoBehaviour {
         character.GetComponent<Character>().speedDefence.color = new Color(1, 1, 1, 1);
 
 
-        // Skins 4 and 7 add one boots level. maxDistance = 100 + (level + 1) * 100: level 0 gives
-        // 200, level 2 gives 400. It is compared with the run's total _distance, not the distance
-        // covered since the boost began.
+        // The speedy and funny skins add one boots level. maxDistance = 100 + (level + 1) * 100:
+        // level 0 gives 200, level 2 gives 400. It is compared with the run's total _distance, not
+        // the distance covered since the boost began.
         int redBootsLevel = UpgradesManager.instance.redBootsCurrent;
-        if (ShopManager.main.choosenSkin == 4 || ShopManager.main.choosenSkin == 7)
+        if (ShopManager.main.choosenSkin == (int)SkinsManager.Skins.speedy || ShopManager.main.choosenSkin == (int)SkinsManager.Skins.funny)
             redBootsLevel += 1;
 
         float maxDistance = 100 + (redBootsLevel + 1) * 100;
@@ -843,10 +843,10 @@ public class Game : MonoBehaviour {
         character.GetComponent<Character>().speedDefence.color = new Color(1, 1, 1, 1);
 
 
-        // Skins 4 and 1 add one level. maxSpeed = 250 + level * 50: level 0 gives 250, level 3
-        // gives 400. At 25/s, going from 50 to 250 takes 8 s.
+        // The speedy and ammon skins add one level. maxSpeed = 250 + level * 50: level 0 gives 250,
+        // level 3 gives 400. At 25/s, going from 50 to 250 takes 8 s.
         int blueBootsLevel = UpgradesManager.instance.blueBootsCurrent;
-        if (ShopManager.main.choosenSkin == 4 || ShopManager.main.choosenSkin == 1)
+        if (ShopManager.main.choosenSkin == (int)SkinsManager.Skins.speedy || ShopManager.main.choosenSkin == (int)SkinsManager.Skins.ammon)
             blueBootsLevel += 1;
 
         float maxSpeed = 250 + blueBootsLevel * 50;

@@ -50,7 +50,7 @@ public class LifesMeter : MonoBehaviour {
 		while (activeCounter)
 		{
 			// At nine or more lives the timer display shows 0:00 and the loop stops.
-			if(Logic.life >= 9)
+			if(Logic.life >= MAX_COUNT)
 			{
 				secLeft = 0;
 				Game.instance.guiController.setBonusLifeText((int)(secLeft/60.00), (int)secLeft % 60);
@@ -68,14 +68,14 @@ public class LifesMeter : MonoBehaviour {
 				{
 					LivesManager.main.AddLife();
 					
-					if(Logic.life >= 9)
+					if(Logic.life >= MAX_COUNT)
 					{
 						activeCounter = false;
 					}
 					else
 					{
 						// Restarts the wait at a full 180 seconds after each added life.
-						secLeft = 180;
+						secLeft = MAX_WAIT_TIME;
 					}
 					
 				}

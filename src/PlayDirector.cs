@@ -214,9 +214,9 @@ public class PlayDirector : MonoBehaviour
       coinAfterMax = 70;
     }
 
-    if (ShopManager.main.choosenSkin == 2)
+    if (ShopManager.main.choosenSkin == (int)SkinsManager.Skins.furer)
     {
-      // Skin 2 halves the coin interval with integer division: 80..120 becomes 40..60.
+      // The furer skin halves the coin interval with integer division: 80..120 becomes 40..60.
       coinAfterMin /= 2;
       coinAfterMax /= 2;
     }
@@ -291,9 +291,9 @@ public class PlayDirector : MonoBehaviour
       }
     }
 
-    // Skin 6 gets no timed batteries. Both it and an already-used timed battery fall back to a
-    // single battery between distances 800 and 900, once per run through batteryOn800.
-    if (ShopManager.main.choosenSkin != 6 && !batteryGenerated)
+    // The space skin gets no timed batteries. Both it and an already-used timed battery fall back to
+    // a single battery between distances 800 and 900, once per run through batteryOn800.
+    if (ShopManager.main.choosenSkin != (int)SkinsManager.Skins.space && !batteryGenerated)
     {
       if (UnityEngine.Random.Range(0, 2) == 1 && item == null)
       {

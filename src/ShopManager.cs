@@ -682,7 +682,7 @@ public class ShopManager : MonoBehaviour {
         int price = 0;
         if (upgradeType == "blue_boots")
         {
-            if(UpgradesManager.instance.blueBootsCurrent == 5)
+            if(UpgradesManager.instance.blueBootsCurrent == UpgradesManager.MAX_LEVEL)
             {
                 return;
             }
@@ -690,7 +690,7 @@ public class ShopManager : MonoBehaviour {
         }
         if (upgradeType == "red_boots")
         {
-            if (UpgradesManager.instance.redBootsCurrent == 5)
+            if (UpgradesManager.instance.redBootsCurrent == UpgradesManager.MAX_LEVEL)
             {
                 return;
             }
@@ -698,7 +698,7 @@ public class ShopManager : MonoBehaviour {
         }
         if (upgradeType == "coins")
         {
-            if (UpgradesManager.instance.coinsCurrent == 5)
+            if (UpgradesManager.instance.coinsCurrent == UpgradesManager.MAX_LEVEL)
             {
                 return;
             }
@@ -706,7 +706,7 @@ public class ShopManager : MonoBehaviour {
         }
         if (upgradeType == "shield")
         {
-            if (UpgradesManager.instance.shieldCurrent == 5)
+            if (UpgradesManager.instance.shieldCurrent == UpgradesManager.MAX_LEVEL)
             {
                 return;
             }
@@ -768,7 +768,7 @@ public class ShopManager : MonoBehaviour {
         {
             redBootsProgress[i].SetActive(true);
         }
-        if (UpgradesManager.instance.redBootsCurrent != 5)
+        if (UpgradesManager.instance.redBootsCurrent != UpgradesManager.MAX_LEVEL)
         {
             if (main.choosenSkin == (int)SkinsManager.Skins.ammon ||
                 main.choosenSkin == (int)SkinsManager.Skins.funny)
@@ -781,7 +781,7 @@ public class ShopManager : MonoBehaviour {
         {
             blueBootsProgress[i].SetActive(true);
         }
-        if (UpgradesManager.instance.blueBootsCurrent != 5)
+        if (UpgradesManager.instance.blueBootsCurrent != UpgradesManager.MAX_LEVEL)
         {
             if (main.choosenSkin == (int)SkinsManager.Skins.ammon ||
                 main.choosenSkin == (int)SkinsManager.Skins.speedy)
@@ -800,7 +800,7 @@ public class ShopManager : MonoBehaviour {
             shieldProgress[i].SetActive(true);
         }
 
-        if (UpgradesManager.instance.redBootsCurrent == 5)
+        if (UpgradesManager.instance.redBootsCurrent == UpgradesManager.MAX_LEVEL)
         {
             redBootsPricesText.text = "max";
         }
@@ -809,7 +809,7 @@ public class ShopManager : MonoBehaviour {
             redBootsPricesText.text = redBootsPrices[UpgradesManager.instance.redBootsCurrent].ToString();
         }
 
-        if (UpgradesManager.instance.blueBootsCurrent == 5)
+        if (UpgradesManager.instance.blueBootsCurrent == UpgradesManager.MAX_LEVEL)
         {
             blueBootsPricesText.text = "max";
         }
@@ -818,7 +818,7 @@ public class ShopManager : MonoBehaviour {
             blueBootsPricesText.text = blueBootsPrices[UpgradesManager.instance.blueBootsCurrent].ToString();
         }
 
-        if (UpgradesManager.instance.coinsCurrent == 5)
+        if (UpgradesManager.instance.coinsCurrent == UpgradesManager.MAX_LEVEL)
         {
             coinsPricesText.text = "max";
         }
@@ -827,7 +827,7 @@ public class ShopManager : MonoBehaviour {
             coinsPricesText.text = coinsPrices[UpgradesManager.instance.coinsCurrent].ToString();
         }
 
-        if (UpgradesManager.instance.shieldCurrent == 5)
+        if (UpgradesManager.instance.shieldCurrent == UpgradesManager.MAX_LEVEL)
         {
             shieldPricesText.text = "max";
         }

@@ -6,8 +6,8 @@ public class UIDeactiveWindow : MonoBehaviour {
 
 	public void DeactiveWindow()
 	{
-		// Passes false and -555 through to UIWindow.Deactive unchanged.
-		window.Deactive(false, -555f);
+		// Passes false and KEEP_POSITION through to UIWindow.Deactive unchanged.
+		window.Deactive(false, UIWindow.KEEP_POSITION);
 	}
 
 }
