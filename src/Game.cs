@@ -486,10 +486,6 @@ public class Game : MonoBehaviour {
     }
 
     IEnumerator DropMenuDown(){
-        bool stop = true;
-        float botPos = -410;
-
-        float speed = 1500;
         UIManager.instant.StartGame();
 
         yield return null;
@@ -551,9 +547,6 @@ public class Game : MonoBehaviour {
         
         print("Script: Game, Hero die");
         print("best distance: " + Logic._bestDistance);
-
-        Animator charAnim = character.GetComponent<Character>().animator;
-        
     }
 
 

@@ -344,7 +344,7 @@ public class LeaderBoardManager : MonoBehaviour
 					Debug.Log("first score: " + firstFriendsRank + "  last score: " + lastFriendsRank);
 					if ((start > firstFriendsRank && start < lastFriendsRank) || ((start == firstFriendsRank) || (start == lastFriendsRank)))
 					{
-						int tempPage = (int)(_myPoseInFriendsCache / 4);
+						int tempPage = _myPoseInFriendsCache / 4;
 						Debug.Log("temp page " + tempPage);
 						action(_friendsUsersCache.Skip(tempPage * 4).Take(4).ToList(), tempPage);
 						return;
@@ -604,7 +604,7 @@ public class LeaderBoardManager : MonoBehaviour
 				Debug.Log("first score: " + firstGlobalRank + "  last score: " + lastGlobalRank);
 				if ((start > firstGlobalRank && start < lastGlobalRank) || ((start == firstGlobalRank) || (start == lastGlobalRank)))
 				{
-					int tempPage = (int)(_myPoseInGlobalCache / 4);
+					int tempPage = _myPoseInGlobalCache / 4;
 					Debug.Log("temp page " + tempPage);
 					action(_globalUsersCache.Skip(tempPage * 4).Take(4).ToList(), tempPage);
 					return;
@@ -630,8 +630,7 @@ public class LeaderBoardManager : MonoBehaviour
 		}
 		if (page == -1)
 		{
-			int firstFriend = Math.Max(0, firstGlobalRank - 4);
-			start = firstFriend;
+			start = Math.Max(0, firstGlobalRank - 4);
 			InternalGetGlobalUsers(start, count, page, showMe, action);
 		}
 		if (page >= (float)_globalUsersCache.Count / 4)
@@ -658,7 +657,7 @@ public class LeaderBoardManager : MonoBehaviour
 				Debug.Log("first rank: " + firstLocalRank + "  last rank: " + lastLocalRank);
 				if ((start > firstLocalRank && start < lastLocalRank) || ((start == firstLocalRank) || (start == lastLocalRank)))
 				{
-					int tempPage = (int)(_myPoseInLocalCache / 4);
+					int tempPage = _myPoseInLocalCache / 4;
 					Debug.Log("temp page " + tempPage);
 					action(_localUsersCache.Skip(tempPage * 4).Take(4).ToList(), tempPage);
 					return;
@@ -684,8 +683,7 @@ public class LeaderBoardManager : MonoBehaviour
 		}
 		if (page == -1)
 		{
-			int firstFriend = Math.Max(0, firstLocalRank - 4);
-			start = firstFriend;
+			start = Math.Max(0, firstLocalRank - 4);
 			InternalGetLocalUsers(start, count, page, showMe, action);
 		}
 		if (page >= (float)_localUsersCache.Count / 4)

@@ -390,15 +390,13 @@ public class PlayDirector : MonoBehaviour
         {
           item = (GameObject)Instantiate(p_o_teleport);
           item.name = "teleport";
-          teleportAfter += (int) teleportDelta;
+          teleportAfter += teleportDelta;
         }
       }
     }
 
     if (item == null)
     {
-      int _rand;
-
       // The enemy pool widens as level or distance grows. In FOREST, red boots or boots in use leave
       // spikes only.
       var twoLevelsAppeared = (Achivments.main.currentLevel > 0.0f || Logic.main._distance > 300.0f);
@@ -443,9 +441,7 @@ public class PlayDirector : MonoBehaviour
       }
 
       var rand = UnityEngine.Random.Range(0, listOfEnemies.Count);
-      _rand = listOfEnemies[rand];
-
-      switch (_rand)
+      switch (listOfEnemies[rand])
       {
         case 0: item = (GameObject)Instantiate(p_e_saw); 
           item.name = "saw";
@@ -597,7 +593,7 @@ public class PlayDirector : MonoBehaviour
     {
       // Slots are spaced evenly across the field width. With count 4 they sit at 0, 1/4, 1/2 and
       // 3/4 of groundWidth.
-      float circlerate = (float)i / (float)count;
+      float circlerate = (float)i / count;
 
       float posX = groundWidth * circlerate;
 

@@ -104,7 +104,6 @@ public class SplashScreen : MonoBehaviour
 
 	IEnumerator GetTime()
 	{
-		DateTime currentDate = DateTime.MinValue;
 		WWW www=new WWW("http://nist.time.gov/actualtime.cgi?lzbc=siqm9b");
 		yield return www;//this pauses the coroutine till the object is loaded.
 		// Set on success or failure so FadeUp stops waiting.
@@ -116,9 +115,7 @@ public class SplashScreen : MonoBehaviour
 			string time=Regex.Match(www.text, @"(?<=\btime="")[^""]*").Value;
 			//use value	
 			double millisec = Convert.ToInt64(time)/1000d;
-			DateTime  date1=new DateTime(1970,1,1);
-			currentDate=date1.AddMilliseconds(millisec);
-			DailyRewards.currentDate=currentDate;
+			DailyRewards.currentDate=new DateTime(1970,1,1).AddMilliseconds(millisec);
 			DailyRewards.dateChecked = true;
 		}
 		else if(DailyRewards.instance != null)

@@ -26,8 +26,6 @@ public class parseTest : MonoBehaviour {
 			} else {
 				IEnumerable<object> result = t.Result;
 				
-				List<ParseUser> Rank_top3_Users = new List<ParseUser>();
-
 				foreach(var v in result)
 				{
 				try

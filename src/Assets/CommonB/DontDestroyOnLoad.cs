@@ -14,7 +14,7 @@ namespace Assets.CommonB {
 			if (uniques.TryGetValue(uniqueName, out go) && go) {
 				Destroy(gameObject);
 			} else {
-				uniques[uniqueName] = (GameObject) gameObject;
+				uniques[uniqueName] = gameObject;
 				DontDestroyOnLoad (gameObject);
 			}
 		}

@@ -13,7 +13,7 @@ namespace Assets.CommonB
 
         float GetCurrentRatio()
         {
-            return (float)Screen.width / (float)Screen.height;
+            return (float)Screen.width / Screen.height;
         }
 
         void DoScale()

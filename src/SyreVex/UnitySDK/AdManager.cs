@@ -148,7 +148,7 @@ namespace SyreVex.UnitySDK
                 // sends an empty advuid.
                 if (!adInfo.Call<bool>("isLimitAdTrackingEnabled"))
                 {
-                    advertisingId = adInfo.Call<string>("getId").ToString();
+                    advertisingId = adInfo.Call<string>("getId");
                 }
             }
             catch (Exception e)
