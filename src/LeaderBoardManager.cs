@@ -377,9 +377,9 @@ public class LeaderBoardManager : MonoBehaviour
 			}
 			if (page >= (float)_friendsUsersCache.Count / 4)
 			{
-				int lastFirend = Math.Min(friendsID.Count, lastFriendsRank + 1);
-				Debug.Log("new start: " + lastFirend + "  count: " + friendsID.Count);
-				InternalGetFriendsUsers(lastFirend, showMe, friendsID, action);
+				int nextStart = Math.Min(friendsID.Count, lastFriendsRank + 1);
+				Debug.Log("new start: " + nextStart + "  count: " + friendsID.Count);
+				InternalGetFriendsUsers(nextStart, showMe, friendsID, action);
 			}
 		}
 	}
@@ -635,9 +635,9 @@ public class LeaderBoardManager : MonoBehaviour
 		}
 		if (page >= (float)_globalUsersCache.Count / 4)
 		{
-			int lastFirend = Math.Min(count, lastGlobalRank + 1);
-			Debug.Log("new start: " + lastFirend + "  count: " + count);
-			InternalGetGlobalUsers(lastFirend, count, page, showMe, action);
+			int nextStart = Math.Min(count, lastGlobalRank + 1);
+			Debug.Log("new start: " + nextStart + "  count: " + count);
+			InternalGetGlobalUsers(nextStart, count, page, showMe, action);
 		}
 	}
 
@@ -688,9 +688,9 @@ public class LeaderBoardManager : MonoBehaviour
 		}
 		if (page >= (float)_localUsersCache.Count / 4)
 		{
-			int lastFirend = Math.Min(count, lastLocalRank + 1);
-			Debug.Log("new start: " + lastFirend + "  count: " + count);
-			InternalGetLocalUsers(lastFirend, count, page, showMe, action);
+			int nextStart = Math.Min(count, lastLocalRank + 1);
+			Debug.Log("new start: " + nextStart + "  count: " + count);
+			InternalGetLocalUsers(nextStart, count, page, showMe, action);
 		}
 	}
 
@@ -1304,14 +1304,14 @@ public class LeaderBoardManager : MonoBehaviour
 
 		DateTime prevPushRankTime = _lastPushRankTime;
 		_lastPushRankTime = DateTime.Now;
-		int scrore = RetrieveUserRankData(parseUser).Score;
+		int score = RetrieveUserRankData(parseUser).Score;
 
-		if (scrore > _rankToPush)
+		if (score > _rankToPush)
 		{
-			_rankToPush = scrore;
+			_rankToPush = score;
 			_isLocalSave = true;
 		}
-		else if (scrore < _rankToPush)
+		else if (score < _rankToPush)
 		{
 			parseUser["score"] = _rankToPush;
 			var t = parseUser.SaveAsync();

@@ -100,7 +100,7 @@ public class PlayDirector : MonoBehaviour
     FillGround(gameObject, 1);
   }
 
-  void OnDesroy()
+  void OnDestroy()
   {
     startSession = false;
   }
@@ -399,9 +399,9 @@ public class PlayDirector : MonoBehaviour
     {
       // The enemy pool widens as level or distance grows. In FOREST, red boots or boots in use leave
       // spikes only.
-      var twoLevelsAppeared = (Achivments.main.currentLevel > 0.0f || Logic.main._distance > 300.0f);
-      var fiveLevelsAppeared = (Achivments.main.currentLevel > 1.0f || Logic.main._distance > 800.0f);
-      var sixLevels = (Achivments.main.currentLevel > 1.0f || Logic.main._distance > 700.0f);
+      var stalactitesAppear = (Achivments.main.currentLevel > 0.0f || Logic.main._distance > 300.0f);
+      var crowsAppear = (Achivments.main.currentLevel > 1.0f || Logic.main._distance > 800.0f);
+      var beesAppear = (Achivments.main.currentLevel > 1.0f || Logic.main._distance > 700.0f);
 
       var listOfEnemies = new System.Collections.Generic.List<int>();
 
@@ -412,9 +412,9 @@ public class PlayDirector : MonoBehaviour
         if (!BoostsController.instance.redBootsUsed && !Game.instance.bootsUsing)
         {
           listOfEnemies.Add(0); // saw
-          if (twoLevelsAppeared) listOfEnemies.Add(2); // stalactite
-          if (sixLevels) listOfEnemies.Add(3); // bee
-          if (fiveLevelsAppeared) listOfEnemies.Add(4); // crow
+          if (stalactitesAppear) listOfEnemies.Add(2); // stalactite
+          if (beesAppear) listOfEnemies.Add(3); // bee
+          if (crowsAppear) listOfEnemies.Add(4); // crow
         }
       }
       else if (LocationsController.instance.currentLocation == LocationsController.LocationType.CAVE)

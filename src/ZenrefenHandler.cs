@@ -8,25 +8,25 @@ public class ZenrefenHandler : MonoBehaviour{
 	/// Shared by all instances. Entries are removed only when their handler is destroyed, so Show
 	/// can still reach handlers that it has made inactive.
 	/// </summary>
-	private static List<ZenrefenHandler> arr = new List<ZenrefenHandler>(); 
+	private static List<ZenrefenHandler> handlers = new List<ZenrefenHandler>(); 
 	
 	void OnEnable()
 	{
 	// OnEnable runs on every re-enable, so the check keeps the list free of duplicates.
-	if (!arr.Contains(this))
+	if (!handlers.Contains(this))
 	{
-	arr.Add(this);
+	handlers.Add(this);
 	}
 	}
 	
 	void OnDestroy()
 	{
-	arr.Remove(this);
+	handlers.Remove(this);
 	}
 	
 	internal static void Show(bool show)
 	{
-	foreach (ZenrefenHandler ad in arr)
+	foreach (ZenrefenHandler ad in handlers)
 	{
 	ad.gameObject.SetActive(show);
 	}

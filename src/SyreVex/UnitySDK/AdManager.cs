@@ -139,8 +139,8 @@ namespace SyreVex.UnitySDK
         {
             try
             {
-                AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
+                AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+                AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
                 AndroidJavaClass client = new AndroidJavaClass("com.google.android.gms.ads.identifier.AdvertisingIdClient");
                 AndroidJavaObject adInfo = client.CallStatic<AndroidJavaObject>("getAdvertisingIdInfo", currentActivity);
@@ -163,8 +163,8 @@ namespace SyreVex.UnitySDK
         {
             try
             {
-                AndroidJavaClass up = new AndroidJavaClass("java.lang.System");
-                userAgent = up.CallStatic<string>("getProperty", "http.agent");
+                AndroidJavaClass system = new AndroidJavaClass("java.lang.System");
+                userAgent = system.CallStatic<string>("getProperty", "http.agent");
             }
             catch (Exception e)
             {
@@ -176,8 +176,8 @@ namespace SyreVex.UnitySDK
         {
             try
             {
-                AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
+                AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+                AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                 AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
 
                 AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
