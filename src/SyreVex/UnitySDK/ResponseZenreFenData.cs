@@ -21,8 +21,7 @@ namespace SyreVex.UnitySDK
             ResponseZenreFenData responseData = new ResponseZenreFenData();
             // Throws InvalidCastException if the reply's top level is not a JSON array.
             List<object> list = (List<object>)MiniJSONCustom.JsonDecode(text);
-            if (((list != null) 
-                        && (list.Count > 0)))
+            if (list != null && list.Count > 0)
             {
                 Dictionary<string, object> first = (Dictionary<string, object>)list[0];
                 // A present reply takes fallback width and height of 0 rather than 200 when a
